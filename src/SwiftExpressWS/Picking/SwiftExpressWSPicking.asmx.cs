@@ -1,4 +1,4 @@
-using ZensaLio.Verticial.Excepciones;
+using MobilityScm.Verticial.Excepciones;
 using System;
 using System.Data;
 using System.Data.Common;
@@ -842,14 +842,14 @@ namespace SwiftExpressWS.Picking
             {
                 using (SqlConnection vConn = new SqlConnection(pCn))
                 {
-                    SqlCommand vCommand = new SqlCommand("SWIFT_SP_INSERT_PICKING_HEADER", vConn);
+                    SqlCommand vCommand = new SqlCommand("SWIFT_SP_INSERT_PICKING_DETAIL", vConn);
 
                     vCommand.CommandType = CommandType.StoredProcedure;
                     vCommand.Parameters.Add("@POLIZAHEADER", SqlDbType.Int).Value = pPolizaHeader;
                     vCommand.Parameters.Add("@CODE_SKU", SqlDbType.VarChar).Value = pCodeSku;
                     vCommand.Parameters.Add("@DESCRIPTION_SKU", SqlDbType.VarChar).Value = pDescriptionSku;
                     vCommand.Parameters.Add("@DISPATCH", SqlDbType.Float).Value = pDispacth;
-                    vCommand.Parameters.Add("@@LAST_UPDATE_BY", SqlDbType.VarChar).Value = pUserLogin;
+                    vCommand.Parameters.Add("@LAST_UPDATE_BY", SqlDbType.VarChar).Value = pUserLogin;
                     vCommand.Parameters.Add("@pResult", SqlDbType.VarChar, 250).Direction = ParameterDirection.Output;
 
 

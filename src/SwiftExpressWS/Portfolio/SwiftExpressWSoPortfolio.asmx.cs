@@ -4,7 +4,7 @@ using System.Data.Common;
 using System.Data.SqlClient;
 using System.Web.Services;
 using System.ComponentModel;
-using ZensaLio.Verticial.Excepciones;
+using MobilityScm.Verticial.Excepciones;
 namespace SwiftExpressWS.Portfolio
 {
     [WebService(Namespace = "http://tempuri.org/")]

@@ -5,7 +5,7 @@ using System.Xml.Serialization;
 using System.Data.SqlClient;
 using System.Data;
 using System.Data.Common;
-using ZensaLio.Verticial.Excepciones;
+using MobilityScm.Verticial.Excepciones;
 namespace SwiftExpressWS.Provider
 {
     [WebService(Namespace = "http://tempuri.org/")]

@@ -4,7 +4,7 @@ using System.Data.Common;
 using System.Data.SqlClient;
 using System.Web.Services;
 using System.Xml.Serialization;
-using ZensaLio.Verticial.Excepciones;
+using MobilityScm.Verticial.Excepciones;
 
 namespace SwiftExpressWS.QueryList
 {

@@ -1,4 +1,4 @@
-using ZensaLio.Verticial.Excepciones;
+using MobilityScm.Verticial.Excepciones;
 using System;
 using System.ComponentModel;
 using System.Data;

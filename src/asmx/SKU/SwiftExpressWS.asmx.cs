@@ -1,4 +1,4 @@
-using ZensaLio.Verticial.Excepciones;
+using MobilityScm.Verticial.Excepciones;
 using System;
 using System.Data;
 using System.Data.Common;
@@ -578,7 +578,7 @@ namespace SwiftExpressWS.SKU
             try
             {
                 SqlConnection conn = new SqlConnection(cn);
-                SqlCommand miCommand = new SqlCommand("SWIFT_SP_DELETESKU", conn);
+                SqlCommand miCommand = new SqlCommand("SWIFT_SP_DELETE_SKU_SALE_PACK_UNIT", conn);
                 miCommand.CommandType = CommandType.StoredProcedure;
 
                 SqlDataAdapter dataadapter = new SqlDataAdapter(miCommand);

@@ -4,7 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Web.Services.Protocols;
 using System.Web.Services;
-using ZensaLio.Verticial.Excepciones;
+using MobilityScm.Verticial.Excepciones;
 
 namespace SwiftExpressWS.Driver
 {

@@ -5,7 +5,7 @@ using System.Web;
 using System.Web.Services;
 using System.Data.SqlClient;
 using System.Data.Common;
-using ZensaLio.Verticial.Excepciones;
+using MobilityScm.Verticial.Excepciones;
 
 namespace SwiftExpressWS.Inventory
 {
@@ -58,7 +58,7 @@ namespace SwiftExpressWS.Inventory
             }
             catch (DbException ex)
             {
-                string strMsjExc = ZensaLio.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
+                string strMsjExc = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
                 pResult = strMsjExc;
                 return null;
             }
@@ -95,7 +95,7 @@ namespace SwiftExpressWS.Inventory
             }
             catch (DbException ex)
             {
-                string strMsjExc = ZensaLio.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
+                string strMsjExc = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
                 pResult = strMsjExc;
                 return null;
             }
@@ -132,7 +132,7 @@ namespace SwiftExpressWS.Inventory
             }
             catch (DbException ex)
             {
-                string strMsjExc = ZensaLio.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
+                string strMsjExc = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
                 pResult = strMsjExc;
                 return null;
             }
@@ -169,7 +169,7 @@ namespace SwiftExpressWS.Inventory
             }
             catch (DbException ex)
             {
-                string strMsjExc = ZensaLio.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
+                string strMsjExc = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
                 pResult = strMsjExc;
                 return null;
             }
@@ -206,7 +206,7 @@ namespace SwiftExpressWS.Inventory
             }
             catch (DbException ex)
             {
-                string strMsjExc = ZensaLio.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
+                string strMsjExc = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
                 pResult = strMsjExc;
                 return null;
             }
@@ -243,7 +243,7 @@ namespace SwiftExpressWS.Inventory
             }
             catch (DbException ex)
             {
-                string strMsjExc = ZensaLio.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
+                string strMsjExc = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
                 pResult = strMsjExc;
                 return null;
             }
@@ -280,7 +280,7 @@ namespace SwiftExpressWS.Inventory
             }
             catch (DbException ex)
             {
-                string strMsjExc = ZensaLio.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
+                string strMsjExc = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
                 pResult = strMsjExc;
                 return null;
             }
@@ -334,7 +334,7 @@ namespace SwiftExpressWS.Inventory
             }
             catch (DbException ex)
             {
-                string strMsjExc = ZensaLio.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
+                string strMsjExc = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
                 pResult = strMsjExc;
                 return null;
             }
@@ -376,7 +376,7 @@ namespace SwiftExpressWS.Inventory
             }
             catch (DbException ex)
             {
-                string strMsjExc = ZensaLio.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
+                string strMsjExc = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
                 pResult = strMsjExc;
                 return null;
             }
@@ -413,7 +413,7 @@ namespace SwiftExpressWS.Inventory
             }
             catch (DbException ex)
             {
-                string strMsjExc = ZensaLio.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
+                string strMsjExc = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
                 pResult = strMsjExc;
                 return null;
             }
@@ -452,7 +452,7 @@ namespace SwiftExpressWS.Inventory
             }
             catch (DbException ex)
             {
-                string strMsjExc = ZensaLio.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
+                string strMsjExc = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
                 pResult = strMsjExc;
                 return null;
             }

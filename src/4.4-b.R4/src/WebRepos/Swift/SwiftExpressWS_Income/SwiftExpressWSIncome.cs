@@ -4,7 +4,7 @@ using System.Web.Services;
 using System.Data.SqlClient;
 using System.Data;
 using System.Data.Common;
-using ZensaLio.Verticial.Excepciones;
+using MobilityScm.Verticial.Excepciones;
 
 namespace SwiftExpressWS.Income
 {

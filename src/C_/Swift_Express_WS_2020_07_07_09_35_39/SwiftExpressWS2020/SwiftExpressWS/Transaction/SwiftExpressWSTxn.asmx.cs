@@ -2,10 +2,8 @@ using System;
 using System.Web;
 using System.Web.Services;
 using System.Data;
-using ZensaLio.Modelo.User;
-using ZensaLio.Verticial.Service;
 using System.Data.SqlClient;
-using ZensaLio.Verticial.Excepciones;
+using MobilityScm.Verticial.Excepciones;
 
 namespace SwiftExpressWS.Transaction
 {

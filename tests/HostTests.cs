@@ -1,0 +1,44 @@
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace SwiftExpress.Tests
+{
+    public class HostTests
+    {
+        [Fact]
+        public void EveryServiceDescribesItsWebMethods()
+        {
+            string src = Path.Combine(Directory.GetCurrentDirectory(), "../../../../src");
+            var files = Directory.GetFiles(src, "*.*", SearchOption.AllDirectories)
+                .Where(f => f.EndsWith(".cs", System.StringComparison.OrdinalIgnoreCase)).ToList();
+            var http = new HttpClient();
+            int services = 0;
+            foreach (var file in files)
+            {
+                string code = File.ReadAllText(file);
+                var service = Regex.Match(code, @"public class (\w+)\s*:\s*(System\.Web\.Services\.)?WebService");
+                if (!service.Success) continue;
+                services++;
+                string wsdl = http.GetStringAsync(Soap.Url + service.Groups[1].Value + ".asmx?wsdl").Result;
+                foreach (Match method in Regex.Matches(code, @"\[WebMethod[^\]]*\]\s*public\s+[\w\.\[\]<>]+\s+(\w+)\s*\("))
+                    Assert.Contains($"<wsdl:operation name=\"{method.Groups[1].Value}\">", wsdl);
+            }
+            Assert.Equal(26, services);
+        }
+
+        [Fact]
+        public void UnreachableServerAnswersTheCannotConnectMessage()
+        {
+            const string message = "No se pudo establecer conexión con el servidor de base de datos.";
+            string nowhere = "Server=127.0.0.1,1;Database=SWIFT;User Id=swift;Password=swift;Connect Timeout=3";
+            var insert = Soap.Call("SwiftExpressWSVehicle", "InsertVehicle", ("cn", nowhere), ("codeVehicle", "V1"));
+            Assert.Equal(message, insert.Result);
+            var list = Soap.Call("SwiftExpressWSVehicle", "GetVehicle", ("cn", nowhere), ("pResult", ""));
+            Assert.True(list.IsNull);
+            Assert.Equal(message, list.Out("pResult"));
+        }
+    }
+}
