@@ -147,6 +147,7 @@ namespace SwiftExpressWS.QueryList
                 oSqlParameterTeamID.Value = Role;
                 sp.Parameters.Add(oSqlParameterQueryListID);
                 sp.Parameters.Add(oSqlParameterTeamID);
+                sp.Parameters.Add("@pResult", SqlDbType.VarChar, 250).Direction = ParameterDirection.Output;
                 con.Open();
                 sp.ExecuteNonQuery();
                 con.Close();
@@ -243,6 +244,7 @@ namespace SwiftExpressWS.QueryList
                 sp.Parameters.Add(paramQueryListId);
                 sp.Parameters.Add(paramLoginId);
                 sp.Parameters.Add(paramLayoutXML);
+                sp.Parameters.Add("@pResult", SqlDbType.VarChar, 250).Direction = ParameterDirection.Output;
                 con.Open();
                 sp.ExecuteNonQuery();
                 con.Close();
