@@ -1,4 +1,4 @@
--- Users helper tables: users, roles, privileges by role, sessions, currencies, parameters, zones, query lists, query list by role, grid layouts (+ seed rows).
+-- Tables of sign-in and users: users, roles, privileges by role, sessions, currencies, parameters, zones, query lists, query list by role, grid layouts (+ seed rows).
 SET FOREIGN_KEY_CHECKS=0;
 
 DROP TABLE IF EXISTS SWIFT_ROLE;

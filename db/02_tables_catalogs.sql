@@ -1,4 +1,4 @@
--- Catalog tables (catalogs helper): vehicles, drivers, providers, classifications, customers (with visit days), warehouses, locations.
+-- Catalog tables: vehicles, drivers, providers, classifications, customers (with visit days), warehouses, locations.
 SET FOREIGN_KEY_CHECKS=0;
 
 DROP TABLE IF EXISTS SWIFT_VEHICLES;
