@@ -471,8 +471,9 @@ BEGIN
   ELSEIF NOT EXISTS (SELECT 1 FROM SWIFT_CUSTOMERS c WHERE c.CODE_CUSTOMER = CODE_CUSTOMER) THEN
     SET pResult = 'El cliente no existe';
   ELSE
+    -- InsertCustomerPaymentMethod answers true when pResult comes back empty: success leaves it NULL.
     INSERT INTO SWIFT_CUSTOMER_BY_PAYMENT_METHOD (CODE_PAYMENT, CODE_CUSTOMER) VALUES (CODE_PAYMENT, CODE_CUSTOMER);
-    SET pResult = 'OK';
+    SET pResult = NULL;
   END IF;
 END //
 

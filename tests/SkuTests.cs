@@ -220,7 +220,7 @@ namespace SwiftExpress.Tests
 
             string[] Get(string method) => Codes(P(Payment, method, ("pCodePayment", m)).Rows, "CODE_CUSTOMER");
             foreach (var c in new[] { c1, c2 })
-                Ok(P(Payment, "InsertCustomerPaymentMethod", ("pCodePayment", m), ("pCodeCustomer", c)));
+                Assert.Equal("true", P(Payment, "InsertCustomerPaymentMethod", ("pCodePayment", m), ("pCodeCustomer", c)).Result);
             Assert.Equal(new[] { c1, c2 }.OrderBy(x => x), Get("GetPaymentMethodCustomerAssigned").OrderBy(x => x));
             Assert.Empty(Get("GetPaymentMethodCustomerAvailable").Intersect(new[] { c1, c2 }));
 
