@@ -182,7 +182,7 @@ namespace SwiftExpress.Tests
             // A presale warehouse is one whose type is the WAREHOUSE classification named PREVENTA.
             InsertClassification("WAREHOUSE", "PREVENTA");
             int presale = int.Parse(ClassificationId("WAREHOUSE", "PREVENTA"));
-            string a = Soap.Unique("W"), b = Soap.Unique("W"), login = Soap.Unique("U");
+            string a = Soap.Unique("W"), b = Soap.Unique("W");
             InsertWarehouse(a, "InsertWarehouse", "ACTIVA", presale, "ERP-" + a, "");
             InsertWarehouse(b, "InsertWarehouse", "INACTIVA", 0, "", "3PL-" + b);
             Assert.Subset(WarehouseCodes("GetWarehouse").ToHashSet(), new HashSet<string> { a, b });
@@ -196,11 +196,7 @@ namespace SwiftExpress.Tests
             Assert.Equal(new[] { b }, Codes(Soap.Call(Warehouse, "Get3plWarehouses", ("cn", Soap.Cn), ("pResult", ""), ("codeWarehouse", b)).Rows,
                 "CODE_WAREHOUSE"));
 
-            Assert.Equal("OK", Soap.Call("SwiftExpressWSUsers", "InsertClientLocal", ("cn", Soap.Cn), ("login", login), ("namesuser", "U"),
-                ("typeuser", "OPER"), ("password", "pw"), ("codeenterprise", "ENT"), ("image", ""), ("sellerroute", ""), ("relatedseller", ""),
-                ("usertype", "OPER"), ("defaultwherehouse", a), ("presalewherehouse", ""), ("userrole", "1"), ("usePackUnit", 0),
-                ("zoneId", 0)).Result);
-            var notAssigned = WarehouseCodes("GetWarehouseNotAsign", ("login", login));
+            var notAssigned = WarehouseCodes("GetWarehouseNotAsign", ("login", Make.User(a)));
             Assert.Contains(b, notAssigned);
             Assert.DoesNotContain(a, notAssigned);
 

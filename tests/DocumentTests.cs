@@ -18,42 +18,7 @@ namespace SwiftExpress.Tests
         static Soap.Response Inc(string method, params (string, object)[] args) => Soap.Call(Income, method, args);
         static Soap.Response Pick(string method, params (string, object)[] args) => Soap.Call(Picking, method, args);
 
-        // Catalog rows the documents refer to, written through the other services as a caller would.
-        static string User(string presale = "")
-        {
-            string login = Soap.Unique("U");
-            Assert.Equal("OK", Soap.Call("SwiftExpressWSUsers", "InsertClientLocal", ("cn", Soap.Cn), ("login", login),
-                ("namesuser", "Operador " + login), ("typeuser", "OPER"), ("password", "pw-" + login), ("codeenterprise", "ENT"),
-                ("image", ""), ("sellerroute", ""), ("relatedseller", ""), ("usertype", "OPER"), ("defaultwherehouse", ""),
-                ("presalewherehouse", presale), ("userrole", "1"), ("usePackUnit", 0), ("zoneId", 0)).Result);
-            return login;
-        }
-
-        static string Provider()
-        {
-            string code = Soap.Unique("P");
-            Assert.Equal("OK", Soap.Call("SwiftExpressWSProvider", "InsertProvider", ("cn", Soap.Cn), ("codeProvider", code),
-                ("nameProvider", "Proveedor " + code), ("classificationProvider", "LOCAL"), ("contactProvider", "Ana"),
-                ("lastUpdate", ""), ("lastUpdateBy", "TEST")).Result);
-            return code;
-        }
-
-        static string Customer()
-        {
-            string code = Soap.Unique("C");
-            Assert.Equal("OK", Soap.Call("SwiftExpressWSCustomer", "InsertCustomer", ("cn", Soap.Cn), ("codeCustomer", code),
-                ("nameCustomer", "Tienda " + code), ("classificationCustomer", "A"), ("contactCustomer", "Eva"),
-                ("codeRoute", "R1"), ("lastUpdate", ""), ("lastUpdateBy", "TEST")).Result);
-            return code;
-        }
-
-        static string[] Skus(string provider, int n) => Enumerable.Range(0, n).Select(_ =>
-        {
-            string code = Soap.Unique("S");
-            Assert.Equal("OK", Soap.Call("SwiftExpressWssku", "InsertSku", ("cn", Soap.Cn), ("codeSku", code),
-                ("descriptionSku", "Producto " + code), ("codeProvider", provider), ("price", "2.5")).Result);
-            return code;
-        }).ToArray();
+        static string[] Skus(string provider, int n) => Enumerable.Range(0, n).Select(_ => Make.Sku(provider)).ToArray();
 
         // An ERP document as the ERP's interface writes it (no web method does).
         static int ErpDoc(string type, string erpDoc, string partner, params (string Sku, int Qty)[] lines)
@@ -87,7 +52,7 @@ namespace SwiftExpress.Tests
         [Fact]
         public void ReceptionIsDraftedConfirmedListedAndShownInThePanel()
         {
-            string provider = Provider(), op = User(), reference = Soap.Unique("REF");
+            string provider = Make.Provider(), op = Make.User(), reference = Soap.Unique("REF");
             string[] sku = Skus(provider, 3);
             Assert.Contains(op, Inc("GetOperator", ("cs", Soap.Cn), ("pResult", "")).Rows.Select(r => r["LOGIN"]));
 
@@ -138,7 +103,7 @@ namespace SwiftExpress.Tests
         [Fact]
         public void ErpPurchaseOrderIsReceivedLineByLineUntilClosed()
         {
-            string provider = Provider(), order = Soap.Unique("OC"), transfer = Soap.Unique("TR");
+            string provider = Make.Provider(), order = Soap.Unique("OC"), transfer = Soap.Unique("TR");
             string[] sku = Skus(provider, 2);
             int entry = ErpDoc("PURCHASE", order, provider, (sku[0], 10), (sku[1], 4));
             ErpDoc("TRANSFER", transfer, "BOD-NORTE", (sku[1], 6), (sku[0], 1));
@@ -169,8 +134,8 @@ namespace SwiftExpress.Tests
         [Fact]
         public void PickingIsDraftedConfirmedListedAndShownInThePanel()
         {
-            string customer = Customer(), op = User(), reference = Soap.Unique("REF"), warehouse = Soap.Unique("W");
-            string[] sku = Skus(Provider(), 3);
+            string customer = Make.Customer(), op = Make.User(), reference = Soap.Unique("REF"), warehouse = Soap.Unique("W");
+            string[] sku = Skus(Make.Provider(), 3);
 
             Assert.Equal("OK", Pick("InsertPickingTemp", ("classificationPicking", "2"), ("codeCostumer", customer), ("codeOperator", op),
                 ("reference", "draft"), ("docSapReception", ""), ("lastUpdateBy", "TEST"), ("cs", Soap.Cn), ("scheduleFor", Today), ("seq", 1)).Result);
@@ -218,9 +183,9 @@ namespace SwiftExpress.Tests
         [Fact]
         public void ErpPickingIsReadUnlockedMarkedForFreightAndTransferredToPresale()
         {
-            string customer = Customer(), presale = Soap.Unique("PRE"), op = User(presale), supervisor = User();
+            string customer = Make.Customer(), presale = Soap.Unique("PRE"), op = Make.User(presaleWarehouse: presale), supervisor = Make.User();
             string order = Soap.Unique("OV"), transfer = Soap.Unique("TR");
-            string[] sku = Skus(Provider(), 2);
+            string[] sku = Skus(Make.Provider(), 2);
             ErpDoc("SALES", order, customer, (sku[0], 3), (sku[1], 8));
             ErpDoc("TRANSFER", transfer, "BOD-NORTE", (sku[1], 2), (sku[0], 5));
             Assert.Subset(Pick("GetDocErpPicking", ("pResult", ""), ("pCn", Soap.Cn)).Rows.Select(r => r["ERP_DOC"]).ToHashSet(),
@@ -257,8 +222,8 @@ namespace SwiftExpress.Tests
         [Fact]
         public void FreightPickingIsWrittenCheckedAndCompleted()
         {
-            string customer = Customer(), op = User();
-            string[] sku = Skus(Provider(), 2);
+            string customer = Make.Customer(), op = Make.User();
+            string[] sku = Skus(Make.Provider(), 2);
             var header = Soap.Call(Freight, "InsertPickingHeaderFf", ("cn", Soap.Cn), ("classification", "2"), ("codeClient", customer),
                 ("codeUser", op), ("reference", "FLETE"), ("docSap", "OV-1")).Rows.Single();
             string id = header["PICKING_HEADER"];
@@ -282,7 +247,7 @@ namespace SwiftExpress.Tests
         [Fact]
         public void WrongSupervisorPasswordAndUnknownCustomerAreRefusedWithTheirReason()
         {
-            string supervisor = User(), ghost = Soap.Unique("C");
+            string supervisor = Make.User(), ghost = Soap.Unique("C");
             var wrong = Pick("ValidatePickingUnlock", ("cs", Soap.Cn), ("user", supervisor), ("pass", "not-it"), ("pResult", ""));
             Assert.Equal("La contraseña es incorrecta.", wrong.Out("pResult"));
             Assert.Empty(wrong.Rows);

@@ -35,10 +35,7 @@ namespace SwiftExpress.Tests
         public void InventoryReportsFindTheInventoryAndItsMovements()
         {
             var (wh, pick, noPick) = Warehouse();
-            string prov = Soap.Unique("P"), a = Soap.Unique("S"), b = Soap.Unique("S");
-            Assert.Equal("OK", Soap.Call("SwiftExpressWSProvider", "InsertProvider", ("cn", Soap.Cn), ("codeProvider", prov), ("nameProvider", "Proveedor " + prov)).Result);
-            foreach (var (sku, cost) in new[] { (a, "2.5"), (b, "10") })
-                Soap.Call("SwiftExpressWssku", "InsertSku", ("cn", Soap.Cn), ("codeSku", sku), ("descriptionSku", "Producto " + sku), ("codeProvider", prov), ("price", cost));
+            string prov = Make.Provider(), a = Make.Sku(prov, "2.5"), b = Make.Sku(prov, "10");
             // The handheld app writes the inventory and its movements: a at the picking location, b where picking is not allowed.
             foreach (var (sku, loc, qty, status) in new[] { (a, pick, 5, "DISPONIBLE"), (b, noPick, 3, "BLOQUEADO") })
             {

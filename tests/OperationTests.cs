@@ -25,34 +25,14 @@ namespace SwiftExpress.Tests
         // A user whose default warehouse belongs to distribution center dc; returns its login and CORRELATIVE.
         static (string Login, string Correlative) User(int dc)
         {
-            string warehouse = Soap.Unique("W"), login = Soap.Unique("U");
+            string warehouse = Soap.Unique("W");
             var w = Soap.Call("SwiftExpressWSWarehouse", "InsertWarehouse", Cn, ("codeWarehouse", warehouse),
                 ("descriptionWarehouse", "Bodega " + warehouse), ("statusWarehouse", "ACTIVA"), ("lastUpdate", ""),
                 ("lastUpdateBy", "TEST"), ("distributionCenterId", dc));
             Assert.Null(w.Fault);
-            Assert.Equal("OK", Soap.Call("SwiftExpressWSUsers", "InsertClientLocal", Cn, ("login", login),
-                ("namesuser", "Operador " + login), ("typeuser", "OPER"), ("password", "pw"), ("codeenterprise", "ENT"),
-                ("image", ""), ("sellerroute", ""), ("relatedseller", ""), ("usertype", "OPER"), ("defaultwherehouse", warehouse),
-                ("presalewherehouse", ""), ("userrole", "1"), ("usePackUnit", 0), ("zoneId", 0)).Result);
+            string login = Make.User(warehouse);
             var users = Soap.Call("SwiftExpressWSUsers", "GetUsers", Cs, R).Rows;
             return (login, V(users.Single(u => V(u, "LOGIN") == login), "CORRELATIVE"));
-        }
-
-        static string Customer(string route)
-        {
-            string code = Soap.Unique("C");
-            Assert.Equal("OK", Soap.Call("SwiftExpressWSCustomer", "InsertCustomer", Cn, ("codeCustomer", code),
-                ("nameCustomer", "Tienda " + code), ("classificationCustomer", "A"), ("contactCustomer", "Eva"),
-                ("codeRoute", route), ("lastUpdate", ""), ("lastUpdateBy", "TEST")).Result);
-            return code;
-        }
-
-        static string Sku()
-        {
-            string code = Soap.Unique("S");
-            Assert.Equal("OK", Soap.Call("SwiftExpressWssku", "InsertSku", Cn, ("codeSku", code),
-                ("descriptionSku", "Producto " + code), ("price", "2.5")).Result);
-            return code;
         }
 
         // A confirmed picking of one line, written directly (SwiftExpressWSPicking), with its task.
@@ -74,7 +54,7 @@ namespace SwiftExpress.Tests
         {
             int dc = Rnd.Next(100_000, int.MaxValue);
             var (login, _) = User(dc);
-            string route = Soap.Unique("R"), customer = Customer(route), sku = Sku();
+            string route = Soap.Unique("R"), customer = Make.Customer(route), sku = Make.Sku();
             string vehicle = Soap.Unique("V"), driver = Soap.Unique("D");
             Assert.Equal("OK", Soap.Call("SwiftExpressWSVehicle", "InsertVehicle", Cn, ("codeVehicle", vehicle),
                 ("plateVehicle", "P-" + vehicle), ("lastUpdate", ""), ("lastUpdateBy", "TEST")).Result);
@@ -158,7 +138,7 @@ namespace SwiftExpress.Tests
         {
             var (login, _) = User(1);
             var (other, otherCorrelative) = User(1);
-            string customer = Customer("R1"), picking = Picking(customer, login, Sku(), 4);
+            string customer = Make.Customer(), picking = Picking(customer, login, Make.Sku(), 4);
             Assert.Equal("OK", Tsk("UpdateInsertPresaleTasks", Cn, ("codeCustomer", customer), ("nameCustomer", "Tienda"),
                 ("assignedTo", login), ("taskComments", "visita"), ("visitHour", Today.AddHours(9)), ("scheduleFor", Today),
                 ("priority", 2), R).Out("pResult"));
@@ -215,7 +195,7 @@ namespace SwiftExpress.Tests
         [Fact]
         public void OrdersAreListedWithTheirSkusAndResentToTheErp()
         {
-            string serie = Soap.Unique("A"), customer = Customer("R1");
+            string serie = Soap.Unique("A"), customer = Make.Customer();
             Document("SWIFT_ORDER_HEADER", "PEDIDO", serie, 1, customer, true);
             Document("SWIFT_ORDER_HEADER", "PEDIDO", serie, 2, customer, true);
             foreach (var (line, sku, qty) in new[] { (1, "SKU-A", 2), (2, "SKU-B", 6) })
@@ -242,7 +222,7 @@ namespace SwiftExpress.Tests
         [Fact]
         public void InvoicesAreListedByDate()
         {
-            string serie = Soap.Unique("F"), customer = Customer("R1");
+            string serie = Soap.Unique("F"), customer = Make.Customer();
             Document("SWIFT_INVOICE_HEADER", "FACTURA", serie, 10, customer, false);
             Document("SWIFT_INVOICE_HEADER", "FACTURA", serie, 11, customer, true);
             var invoice = Soap.Call("SwiftExpressWsInvoice", "GetInvoice", ("pFechaIncio", Today), ("pFechaFinal", Today),
@@ -257,7 +237,7 @@ namespace SwiftExpress.Tests
         [Fact]
         public void ErpSendStatusOfOrdersAndInvoices()
         {
-            string serie = Soap.Unique("E"), customer = Customer("R1");
+            string serie = Soap.Unique("E"), customer = Make.Customer();
             Document("SWIFT_ORDER_HEADER", "PEDIDO", serie, 1, customer, true);
             Document("SWIFT_ORDER_HEADER", "PEDIDO", serie, 2, customer, false);
             Document("SWIFT_INVOICE_HEADER", "FACTURA", serie, 3, customer, false, "Cliente bloqueado en el ERP");

@@ -35,27 +35,7 @@ namespace SwiftExpress.Tests
 
         static string NewSku() { var c = Soap.Unique("K"); Assert.Equal("OK", InsertSku(c)); return c; }
 
-        static string NewUser(string seller, string warehouse = "")
-        {
-            var login = Soap.Unique("u");
-            Assert.Equal("OK", Soap.Call("SwiftExpressWSUsers", "InsertClientLocal", ("cn", Soap.Cn), ("login", login),
-                ("namesuser", "Vendedor " + seller), ("typeuser", "OPERADOR"), ("password", "x"), ("codeenterprise", "SWIFT"),
-                ("image", ""), ("sellerroute", "R" + seller), ("relatedseller", seller), ("usertype", "VENDEDOR"),
-                ("defaultwherehouse", warehouse), ("presalewherehouse", ""), ("userrole", ""), ("usePackUnit", 0),
-                ("zoneId", 0)).Result);
-            return login;
-        }
-
-        static string NewSeller() { var s = Soap.Unique("S"); NewUser(s); return s; }
-
-        static string NewCustomer()
-        {
-            var c = Soap.Unique("C");
-            Assert.Equal("OK", Soap.Call("SwiftExpressWSCustomer", "InsertCustomer", ("cn", Soap.Cn), ("codeCustomer", c),
-                ("nameCustomer", "Tienda " + c), ("classificationCustomer", "A"), ("contactCustomer", "Ana"),
-                ("codeRoute", "R1"), ("lastUpdate", ""), ("lastUpdateBy", "TEST")).Result);
-            return c;
-        }
+        static string NewSeller() { var s = Soap.Unique("S"); Make.User(seller: s); return s; }
 
         [Fact]
         public void Skus()
@@ -66,7 +46,7 @@ namespace SwiftExpress.Tests
                 ("descriptionWarehouse", "Bodega"), ("weatherWarehouse", "SECO"), ("statusWarehouse", "ACTIVA"), ("lastUpdate", ""),
                 ("lastUpdateBy", "TEST"), ("warehouseextern", 0), ("barcode", wh), ("sdescription", "B"), ("type", 1), ("erp", wh),
                 ("address", "Zona 1"), ("gps", "0,0"), ("distributionCenterId", dc), ("codeWarehouse3pl", ""));
-            var login = NewUser(Soap.Unique("S"), wh);
+            var login = Make.User(wh, seller: Soap.Unique("S"));
 
             Assert.Contains("GENERAL", Codes(List(Sku, "GetFamilySku"), "CODE_FAMILY_SKU"));
             Assert.Contains("KG", Codes(List(Sku, "GetWeightUnit"), "CODE_WEIGHT_UNIT"));
@@ -176,7 +156,7 @@ namespace SwiftExpress.Tests
         [Fact]
         public void PriceLists()
         {
-            string l = Soap.Unique("L"), k1 = NewSku(), k2 = NewSku(), c1 = NewCustomer(), c2 = NewCustomer();
+            string l = Soap.Unique("L"), k1 = NewSku(), k2 = NewSku(), c1 = Make.Customer(), c2 = Make.Customer();
             var r = P(PriceList, "InsertPriceList", ("pCode", l), ("pName", "Mayoreo"), ("pComment", "x"), ("pUserId", "TEST"));
             Assert.Equal(("true", "OK"), (r.Result, r.Out("pResult")));
             Ok(P(PriceList, "UpdatePriceList", ("pCode", l), ("pName", "Detalle"), ("pComment", "y"), ("pUserId", "TEST")));
@@ -212,7 +192,7 @@ namespace SwiftExpress.Tests
         [Fact]
         public void CustomerPaymentMethods()
         {
-            string m = Soap.Unique("PM"), c1 = NewCustomer(), c2 = NewCustomer();
+            string m = Soap.Unique("PM"), c1 = Make.Customer(), c2 = Make.Customer();
             Assert.Equal("OK", Soap.Call("SwiftExpressWSClassification", "InsertClassification", ("cn", Soap.Cn),
                 ("groupClassification", "PAYMENT_METHODS"), ("nameClassification", m), ("priorityClassification", "1"),
                 ("valueTextClassification", "Contado"), ("lastUpdate", ""), ("lastUpdateBy", "TEST"), ("mpc", "")).Result);
