@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Data;
 using System.Data.SqlClient;
+using System.Configuration;
 using System.Web;
 using System.Web.Services;
 using System.Xml.Serialization;
@@ -21,7 +22,7 @@ namespace SwiftExpressWS.PaymentMethod
         /// Retorna todos los metodos de pago
         /// </summary>
         /// <param name="pResult">Mensaje de error</param>
-        /// <param name="pCn">Conexión con la base de datos</param> 
+        /// <param name="pCn">Sin uso: la conexión es connectionString de Web.config</param> 
         /// <returns>Datatable con la información de los métodos de pago</returns>
         [WebMethod]
         public DataTable GetPaymentMethod(ref string pResult, string pCn)
@@ -29,7 +30,7 @@ namespace SwiftExpressWS.PaymentMethod
             DataTable dt = new DataTable("GetPaymentMethod");
             try
             {
-                using (SqlConnection Conexion = new SqlConnection(pCn))
+                using (SqlConnection Conexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand com = new SqlCommand(@"SELECT * FROM SWIFT_CLASSIFICATION WHERE GROUP_CLASSIFICATION = 'PAYMENT_METHODS'", Conexion);
                     com.CommandType = CommandType.Text;
@@ -56,14 +57,14 @@ namespace SwiftExpressWS.PaymentMethod
         /// <param name="pCodePayment">Codigo del metodo</param> 
         /// <param name="pCodeCustomer">Codigo del cliente</param> 
         /// <param name="pResult">Mensaje de error</param>
-        /// <param name="pCn">Conexión con la base de datos</param>
+        /// <param name="pCn">Sin uso: la conexión es connectionString de Web.config</param>
         /// <returns>bool true si  se creó correctamente false si no</returns>
         [WebMethod]
         public bool InsertCustomerPaymentMethod(string pCodePayment, string pCodeCustomer, ref string pResult, string pCn)
         {
             try
             {
-                using (SqlConnection Conexion = new SqlConnection(pCn))
+                using (SqlConnection Conexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand com = new SqlCommand("SWIFT_SP_INSERT_CUSTOMER_BY_PAYMENT_METHOD", Conexion);
                     com.CommandType = CommandType.StoredProcedure;
@@ -95,14 +96,14 @@ namespace SwiftExpressWS.PaymentMethod
         /// <param name="pCodePayment">Codigo del metodo</param> 
         /// <param name="pCodeCustomer">Codigo del cliente</param> 
         /// <param name="pResult">Mensaje de error</param>
-        /// <param name="pCn">Conexión con la base de datos</param>
+        /// <param name="pCn">Sin uso: la conexión es connectionString de Web.config</param>
         /// <returns>bool true si  se eliminó correctamente false si no</returns>
         [WebMethod]
         public bool DeleteCustomerPaymentMethod(string pCodePayment, string pCodeCustomer, ref string pResult, string pCn)
         {
             try
             {
-                using (SqlConnection Conexion = new SqlConnection(pCn))
+                using (SqlConnection Conexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand com = new SqlCommand("SWIFT_SP_DELETE_CUSTOMER_BY_PAYMENT_METHOD", Conexion);
                     com.CommandType = CommandType.StoredProcedure;
@@ -133,14 +134,14 @@ namespace SwiftExpressWS.PaymentMethod
         /// </summary>
         /// <param name="pCodePayment">Codigo del metodo</param>  
         /// <param name="pResult">Mensaje de error</param>
-        /// <param name="pCn">Conexión con la base de datos</param>
+        /// <param name="pCn">Sin uso: la conexión es connectionString de Web.config</param>
         /// <returns>bool true si  se eliminó correctamente false si no</returns>
         [WebMethod]
         public bool DeleteAllPaymentMethodCustomer(string pCodePayment, ref string pResult, string pCn)
         {
             try
             {
-                using (SqlConnection Conexion = new SqlConnection(pCn))
+                using (SqlConnection Conexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand com = new SqlCommand("SWIFT_SP_DELETE_ALL_CUSTOMER_BY_PAYMENT_METHOD", Conexion);
                     com.CommandType = CommandType.StoredProcedure;
@@ -170,7 +171,7 @@ namespace SwiftExpressWS.PaymentMethod
         /// </summary>
         /// <param name="pCodePayment">Código del método de pago</param>
         /// <param name="pResult">Mensaje de salida</param>
-        /// <param name="pCn">Conexión con la base de datos</param>
+        /// <param name="pCn">Sin uso: la conexión es connectionString de Web.config</param>
         /// <returns>Tabla resultado en caso de error retorna una tabla sin ningun resultado</returns>
         [WebMethod]
         public DataTable GetPaymentMethodCustomerAvailable(string pCodePayment, ref string pResult, string pCn)
@@ -178,7 +179,7 @@ namespace SwiftExpressWS.PaymentMethod
             DataTable dt = new DataTable("GetPaymentMethodCustomerAvailable");
             try
             {
-                using (SqlConnection Conexion = new SqlConnection(pCn))
+                using (SqlConnection Conexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand com = new SqlCommand("SWIFT_SP_GET_PAYMENT_METHOD_CUSTOMER_AVAILABLE", Conexion);
                     com.CommandType = CommandType.StoredProcedure;
@@ -207,7 +208,7 @@ namespace SwiftExpressWS.PaymentMethod
         /// </summary>
         /// <param name="pCodePayment">Código del método de pago</param>
         /// <param name="pResult">Mensaje de salida</param>
-        /// <param name="pCn">Conexión con la base de datos</param>
+        /// <param name="pCn">Sin uso: la conexión es connectionString de Web.config</param>
         /// <returns>Tabla resultado en caso de error retorna una tabla sin ningun resultado</returns>
         [WebMethod]
         public DataTable GetPaymentMethodCustomerAssigned(string pCodePayment, ref string pResult, string pCn)
@@ -215,7 +216,7 @@ namespace SwiftExpressWS.PaymentMethod
             DataTable dt = new DataTable("GetPaymentMethodCustomerAssigned");
             try
             {
-                using (SqlConnection Conexion = new SqlConnection(pCn))
+                using (SqlConnection Conexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand com = new SqlCommand("SWIFT_SP_GET_PAYMENT_METHOD_CUSTOMER_ASSIGNED", Conexion);
                     com.CommandType = CommandType.StoredProcedure;

@@ -30,15 +30,14 @@ namespace SwiftExpress.Tests
         }
 
         [Fact]
-        public void UnreachableServerAnswersTheCannotConnectMessage()
+        public void ServicesConnectWithTheirOwnConnectionStringNotTheCallers()
         {
-            const string message = "No se pudo establecer conexión con el servidor de base de datos.";
-            string nowhere = "Server=127.0.0.1,1;Database=SWIFT;User Id=swift;Password=swift;Connect Timeout=3";
-            var insert = Soap.Call("SwiftExpressWSVehicle", "InsertVehicle", ("cn", nowhere), ("codeVehicle", "V1"));
-            Assert.Equal(message, insert.Result);
+            // A cn that names another server is not used: the services connect with Web.config's connectionString.
+            string nowhere = "Server=127.0.0.1,1;Database=SWIFT;User Id=swift;Password=swift;Connect Timeout=3", code = Soap.Unique("V");
+            Assert.Equal("OK", Soap.Call("SwiftExpressWSVehicle", "InsertVehicle", ("cn", nowhere), ("codeVehicle", code)).Result);
             var list = Soap.Call("SwiftExpressWSVehicle", "GetVehicle", ("cn", nowhere), ("pResult", ""));
-            Assert.True(list.IsNull);
-            Assert.Equal(message, list.Out("pResult"));
+            Assert.Contains(list.Rows, r => r["CODE_VEHICLE"] == code);
+            Assert.Equal("OK", Soap.Call("SwiftExpressWSVehicle", "DeleteVehicle", ("cn", nowhere), ("vehicle", code), ("pResult", "")).Result);
         }
     }
 }

@@ -122,6 +122,13 @@ namespace SwiftExpress.Tests
             Assert.Equal("OK", Man("DeletePickingInManifest", ("manifestDetail", int.Parse(p1)), Cs).Result);
             Assert.Equal(new[] { p2 }, Man("GetAllManifestDetail", ("headerNumberManifest", manifest), Cs,
                 R).Rows.Select(r => V(r, "CODE_PICKING")));
+            // A DataSet whose second picking does not exist writes none of its rows.
+            var bad = new XElement(ds);
+            bad.Descendants().Single(e => e.Name.LocalName == "PICKING_HEADER" && e.Value == p2).Value = "0";
+            Assert.StartsWith("El picking 0 no existe", Man("InsertIntoManifestDetail", ("codeHeaderManifest", manifest),
+                ("dsPicking", Soap.Raw(string.Concat(bad.Nodes()))), ("lastUpdateBy", login), Cs).Result);
+            Assert.Equal(new[] { p2 }, Man("GetAllManifestDetail", ("headerNumberManifest", manifest), Cs,
+                R).Rows.Select(r => V(r, "CODE_PICKING")));
             Assert.Equal("OK", Man("DeleteManifest", Cn, ("manifestHeader", manifest.ToString())).Result);
             Assert.Empty(Man("GetAllManifestDetail", ("headerNumberManifest", manifest), Cs, R).Rows);
             Assert.Equal(2, Man("GetManifest", Cs, R).Rows

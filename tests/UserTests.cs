@@ -44,10 +44,11 @@ namespace SwiftExpress.Tests
         [Fact]
         public void CreateUpdateListAndDeleteUsers()
         {
-            string central = Soap.Unique("C"), local = Soap.Unique("L"), seller = Soap.Unique("V"), zone = Soap.Unique("Z");
-            Db.Exec("INSERT INTO SWIFT_ZONE (CODE_ZONE, DESCRIPTION_ZONE) VALUES (@z, 'Zona de prueba')", ("@z", zone));
+            string central = Soap.Unique("C"), local = Soap.Unique("L"), seller = Soap.Unique("V"), zone = Soap.Unique("Z"), zone2 = Soap.Unique("Z");
+            Db.Exec("INSERT INTO SWIFT_ZONE (CODE_ZONE, DESCRIPTION_ZONE) VALUES (@z, 'Zona de prueba'), (@y, 'Zona nueva')", ("@z", zone), ("@y", zone2));
             var zones = Soap.Call(Users, "GetAllZones", ("cs", Soap.Cn), ("pResult", "")).Rows;
             int zoneId = int.Parse(zones.Single(r => r["CODE_ZONE"] == zone)["ZONE_ID"]);
+            int zone2Id = int.Parse(zones.Single(r => r["CODE_ZONE"] == zone2)["ZONE_ID"]);
 
             Assert.Equal("OK", Soap.Call(Users, "InsertClient", ("login", central), ("namesuser", "Central"), ("typeuser", "OPER"),
                 ("password", "pw"), ("codeenterprise", "ENT"), ("usercorrelative", 7), ("image", ""), ("sellerroute", ""),
@@ -58,16 +59,17 @@ namespace SwiftExpress.Tests
             var row = UserRow(local);
             Assert.Equal(zone, row["CODE_ZONE"]);
 
-            // Central update makes the local user a presale seller; the local update moves its route.
+            // Central update makes the local user a presale seller in the new zone; the local update moves its route and zone back.
             Assert.Equal("OK", Soap.Call(Users, "UpdateUser", ("name", "Local B"), ("login", local), ("password", ""),
                 ("correlative", int.Parse(row["CORRELATIVE"])), ("image", ""), ("userType", "PRE"), ("relatedSeller", seller),
                 ("defaultWarehouse", ""), ("presaleWarehouse", ""), ("userRole", 1), ("sellerRoute", "R1"), ("usePackUnit", 1),
-                ("zoneId", zoneId)).Result);
+                ("zoneId", zone2Id)).Result);
+            Assert.Equal(zone2, UserRow(local)["CODE_ZONE"]);
             Assert.Equal("OK", Soap.Call(Users, "UpdateUserLocal", ("name", "Local C"), ("login", local), ("password", "pw2"),
                 ("correlative", int.Parse(row["CORRELATIVE"])), ("image", ""), ("userType", "PRE"), ("relatedSeller", seller),
                 ("defaultWarehouse", ""), ("presaleWarehouse", ""), ("userRole", 1), ("sellerRoute", "R2"), ("cs", Soap.Cn),
                 ("usePackUnit", 1), ("zoneId", zoneId)).Result);
-            Assert.Equal("Local C", UserRow(local)["NAME_USER"]);
+            Assert.Equal(("Local C", zone), (UserRow(local)["NAME_USER"], UserRow(local)["CODE_ZONE"]));
 
             var sellers = Soap.Call(Users, "GetSellers", ("cn", Soap.Cn), ("pResult", "")).Rows;
             Assert.Equal("R2", sellers.Single(r => r["SELLER_CODE"] == seller)["SELLER_ROUTE"]);
@@ -79,7 +81,7 @@ namespace SwiftExpress.Tests
             foreach (var login in new[] { local, central })
                 Assert.Equal("OK", Soap.Call(Users, "DeleteRouteUsers", ("login", login), ("cn", Soap.Cn)).Result);
             Assert.Null(UserRow(local));
-            Db.Exec("DELETE FROM SWIFT_ZONE WHERE CODE_ZONE = @z", ("@z", zone));
+            Db.Exec("DELETE FROM SWIFT_ZONE WHERE CODE_ZONE IN (@z, @y)", ("@z", zone), ("@y", zone2));
         }
 
         [Fact]

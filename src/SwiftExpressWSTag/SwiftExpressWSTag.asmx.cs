@@ -4,6 +4,7 @@ using System.Data;
 using System.Web;
 using System.Web.Services;
 using System.Data.SqlClient;
+using System.Configuration;
 using MobilityScm.Utilerias;
 
 namespace SwiftExpressWS.Tag
@@ -24,7 +25,7 @@ namespace SwiftExpressWS.Tag
             DataSet ds = new DataSet();
             try
             {
-                SqlConnection sqlConexion = new SqlConnection(cn);
+                using SqlConnection sqlConexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlDataAdapter da = new SqlDataAdapter();
                 SqlCommand cmd = new SqlCommand();
                 cmd.Connection = sqlConexion;
@@ -54,7 +55,7 @@ namespace SwiftExpressWS.Tag
 
             try
             {
-                SqlConnection sqlConexion = new SqlConnection(cn);
+                using SqlConnection sqlConexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand sqlCmd = new SqlCommand("SELECT * FROM SWIFT_VIEW_BATCH_WITH_TAGS", sqlConexion);
                 sqlCmd.CommandType = CommandType.Text;
                 sqlConexion.Open();
@@ -94,7 +95,7 @@ namespace SwiftExpressWS.Tag
 
             try
             {
-                SqlConnection sqlConexion = new SqlConnection(cn);
+                using SqlConnection sqlConexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand sqlCmd = new SqlCommand("SWIFT_SP_INSERT_TAG", sqlConexion);
                 sqlCmd.CommandType = CommandType.StoredProcedure;
 
@@ -180,7 +181,7 @@ namespace SwiftExpressWS.Tag
         {
             try
             {
-                SqlConnection sqlConexion = new SqlConnection(cn);
+                using SqlConnection sqlConexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand sqlCmd = new SqlCommand("SWIFT_SP_UPDATE_TAG", sqlConexion);
                 sqlCmd.CommandType = CommandType.StoredProcedure;
 
@@ -251,7 +252,7 @@ namespace SwiftExpressWS.Tag
                 throw new ArgumentNullException("pResult");
             try
             {
-                SqlConnection sqlConexion = new SqlConnection(cn);
+                using SqlConnection sqlConexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand sqlCmd = new SqlCommand("SWIFT_SP_DELETE_TAG", sqlConexion);
                 sqlCmd.CommandType = CommandType.StoredProcedure;
 
@@ -294,7 +295,7 @@ namespace SwiftExpressWS.Tag
             try
             {
                 DataSet ds = new DataSet();
-                SqlConnection sqlConexion = new SqlConnection(cn);
+                using SqlConnection sqlConexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_SP_GET_SKU_BY_BATCH", sqlConexion);
                 cmd.CommandType = CommandType.StoredProcedure;
 
@@ -331,7 +332,7 @@ namespace SwiftExpressWS.Tag
             try
             {
                 DataSet ds = new DataSet();
-                SqlConnection sqlConexion = new SqlConnection(cn);
+                using SqlConnection sqlConexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_SP_GET_TAGS_BY_SKU", sqlConexion);
                 cmd.CommandType = CommandType.StoredProcedure;
 
@@ -375,7 +376,7 @@ namespace SwiftExpressWS.Tag
             try
             {
                 DataSet ds = new DataSet();
-                SqlConnection sqlConexion = new SqlConnection(cn);
+                using SqlConnection sqlConexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_SP_GET_TAGS_FOR_LOOKUP", sqlConexion);
                 cmd.CommandType = CommandType.StoredProcedure;
 
@@ -411,7 +412,7 @@ namespace SwiftExpressWS.Tag
             try
             {
                 DataSet ds = new DataSet();
-                SqlConnection sqlConexion = new SqlConnection(cn);
+                using SqlConnection sqlConexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_SP_GET_TAGS_BY_BATCH", sqlConexion);
                 cmd.CommandType = CommandType.StoredProcedure;
 
@@ -446,7 +447,7 @@ namespace SwiftExpressWS.Tag
         {
             try
             {
-                SqlConnection sqlConexion = new SqlConnection(cn);
+                using SqlConnection sqlConexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand sqlCmd = new SqlCommand("SWIFT_SP_DELETE_TAG_BY_BATCH", sqlConexion);
                 sqlCmd.CommandType = CommandType.StoredProcedure;
 
@@ -484,7 +485,7 @@ namespace SwiftExpressWS.Tag
         {
             try
             {
-                SqlConnection sqlConexion = new SqlConnection(cn);
+                using SqlConnection sqlConexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand sqlCmd = new SqlCommand("SWIFT_SP_CREATE_TAG_BY_BATCH", sqlConexion);
                 sqlCmd.CommandType = CommandType.StoredProcedure;
 

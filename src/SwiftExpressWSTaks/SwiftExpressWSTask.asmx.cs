@@ -5,6 +5,7 @@ using System.Web;
 using System.Web.Services;
 using MobilityScm.Utilerias;
 using System.Data.SqlClient;
+using System.Configuration;
 
 namespace SwiftExpressWS.Task
 {
@@ -22,7 +23,7 @@ namespace SwiftExpressWS.Task
         {
             DataSet ds = new DataSet();
             
-            SqlConnection sqlConexion = new SqlConnection(cn);
+            using SqlConnection sqlConexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 sqlConexion.Open();
@@ -59,7 +60,7 @@ namespace SwiftExpressWS.Task
         {
             DataSet ds = new DataSet();
 
-            SqlConnection sqlConexion = new SqlConnection(cn);
+            using SqlConnection sqlConexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 sqlConexion.Open();
@@ -100,7 +101,7 @@ namespace SwiftExpressWS.Task
         {
             DataSet ds = new DataSet();
 
-            SqlConnection sqlConexion = new SqlConnection(cn);
+            using SqlConnection sqlConexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 sqlConexion.Open();
@@ -144,7 +145,7 @@ namespace SwiftExpressWS.Task
         {
             DataSet ds = new DataSet();
 
-            SqlConnection sqlConexion = new SqlConnection(cn);
+            using SqlConnection sqlConexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 sqlConexion.Open();
@@ -174,7 +175,7 @@ namespace SwiftExpressWS.Task
         {
             DataSet ds = new DataSet();
 
-            SqlConnection sqlConexion = new SqlConnection(cn);
+            using SqlConnection sqlConexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 sqlConexion.Open();
@@ -206,7 +207,7 @@ namespace SwiftExpressWS.Task
 
             try
             {
-                SqlConnection sqlConexion = new SqlConnection(cn);
+                using SqlConnection sqlConexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 sqlConexion.Open();
                 SqlCommand cmd = new SqlCommand("SWIFT_SP_UPDATE_ACTION_TASKS", sqlConexion);
                 cmd.CommandType = CommandType.StoredProcedure;
@@ -245,7 +246,7 @@ namespace SwiftExpressWS.Task
 
             try
             {
-                SqlConnection sqlConexion = new SqlConnection(cn);
+                using SqlConnection sqlConexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 sqlConexion.Open();
                 SqlCommand cmd = new SqlCommand("SWIFT_SP_UPDATE_ALLOW_STORAGE_ON_DIFF", sqlConexion);
                 cmd.CommandType = CommandType.StoredProcedure;
@@ -285,7 +286,7 @@ namespace SwiftExpressWS.Task
 
             try
             {
-                SqlConnection sqlConexion = new SqlConnection(cn);
+                using SqlConnection sqlConexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 sqlConexion.Open();
                 SqlCommand cmd = new SqlCommand("SWIFT_SP_DELETE_TASK_AND_PICKING_AND_RECEPTION", sqlConexion);
                 cmd.CommandType = CommandType.StoredProcedure;
@@ -322,7 +323,7 @@ namespace SwiftExpressWS.Task
 
             try
             {
-                SqlConnection sqlConexion = new SqlConnection(cn);
+                using SqlConnection sqlConexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 sqlConexion.Open();
                 SqlCommand cmd = new SqlCommand("SWIFT_SP_UPDATE_USER_TASKS", sqlConexion);
                 cmd.CommandType = CommandType.StoredProcedure;
@@ -368,7 +369,7 @@ namespace SwiftExpressWS.Task
         {
             try
             {
-                SqlConnection sqlConexion = new SqlConnection(cn);
+                using SqlConnection sqlConexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 sqlConexion.Open();
                 SqlCommand cmd = new SqlCommand("SWIFT_UPDATE_INSERT_TASK_PRESALE", sqlConexion);
                 cmd.CommandType = CommandType.StoredProcedure;

@@ -1,5 +1,6 @@
 using System;
 using System.Data.SqlClient;
+using System.Configuration;
 using System.Web;
 using System.Web.Services;
 using System.Data;
@@ -20,7 +21,7 @@ namespace SwiftExpressWS.Vehicle
             DataSet dataSet = new DataSet();
             try
             {
-                SqlConnection _cnx = new SqlConnection(cn);
+                using SqlConnection _cnx = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 _cnx.Open();
                 SqlCommand _cmd = new SqlCommand("SELECT * FROM SWIFT_VIEW_VEHICLES", _cnx);
                 _cmd.CommandType = CommandType.Text;
@@ -45,7 +46,7 @@ namespace SwiftExpressWS.Vehicle
             DataSet dataSet = new DataSet();
             try
             {
-                SqlConnection _cnx = new SqlConnection(cn);
+                using SqlConnection _cnx = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 _cnx.Open();
                 SqlCommand _cmdGet = new SqlCommand("SELECT * FROM SWIFT_VIEW_VEHICLES WHERE CODE_VEHICLE= @CODE_VEHICLE"
                     , _cnx);
@@ -70,7 +71,7 @@ namespace SwiftExpressWS.Vehicle
         {
             try
             {
-                SqlConnection _cnx = new SqlConnection(cn);
+                using SqlConnection _cnx = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand _cmd = new SqlCommand("SWIFT_SP_UPDATEVEHICLE", _cnx);
                 _cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter prmVEHICLE = _cmd.CreateParameter();
@@ -127,7 +128,7 @@ namespace SwiftExpressWS.Vehicle
         {
             try
             {
-                SqlConnection _cnx = new SqlConnection(cn);
+                using SqlConnection _cnx = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand _cmd = new SqlCommand("SWIFT_SP_INSERTVEHICLE", _cnx);
                 _cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter prmCODE_VEHICLE = _cmd.CreateParameter();
@@ -182,7 +183,7 @@ namespace SwiftExpressWS.Vehicle
 
             try
             {
-                SqlConnection _cnx = new SqlConnection(cn);
+                using SqlConnection _cnx = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand _cmd = new SqlCommand("SWIFT_SP_DELETEVEHICLE", _cnx);
                 _cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter prmVEHICLE = _cmd.CreateParameter();

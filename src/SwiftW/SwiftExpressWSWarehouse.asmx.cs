@@ -1,5 +1,6 @@
 using System;
 using System.Data.SqlClient;
+using System.Configuration;
 using System.Web;
 using System.Web.Services;
 using System.Data;
@@ -21,7 +22,7 @@ namespace SwiftExpressWS
             try
             {
 
-                SqlConnection cnx = new SqlConnection(cn);
+                using SqlConnection cnx = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 cnx.Open();
                 SqlCommand sqlCommand = new SqlCommand("SELECT * FROM SWIFT_VIEW_WAREHOUSES", cnx);
                 sqlCommand.CommandType = CommandType.Text;
@@ -50,7 +51,7 @@ namespace SwiftExpressWS
             DataSet dataSetClasification = new DataSet();
             try
             {
-                SqlConnection _cnxClasification = new SqlConnection(cn);
+                using SqlConnection _cnxClasification = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 _cnxClasification.Open();
                 SqlCommand _cmdClasification = new SqlCommand("EXECUTE [SWIFT_SP_GET_CLASSFICATION_BY_GROUP]'WAREHOUSE'", _cnxClasification);
                 _cmdClasification.CommandType = CommandType.Text;
@@ -78,7 +79,7 @@ namespace SwiftExpressWS
             try
             {
 
-                SqlConnection _cnxActive = new SqlConnection(cn);
+                using SqlConnection _cnxActive = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 _cnxActive.Open();
                 SqlCommand _cmdActive = new SqlCommand("SELECT * FROM SWIFT_VIEW_WAREHOUSES WHERE STATUS_WAREHOUSE = 'ACTIVA'", _cnxActive);
                 _cmdActive.CommandType = CommandType.Text;
@@ -107,7 +108,7 @@ namespace SwiftExpressWS
             DataSet dataSetNotAsign = new DataSet();
             try
             {
-                SqlConnection _cnxNotAsign = new SqlConnection(cn);
+                using SqlConnection _cnxNotAsign = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand _cmdNotAsign = new SqlCommand("SWIFT_SP_GET_NOTASIGN_WAREHOUSES", _cnxNotAsign);
                 _cmdNotAsign.CommandType = CommandType.StoredProcedure;
                 SqlParameter prmLogin = _cmdNotAsign.CreateParameter();
@@ -138,7 +139,7 @@ namespace SwiftExpressWS
             DataSet dataSetNotAsign = new DataSet();
             try
             {
-                SqlConnection _cnxNotAsign = new SqlConnection(cn);
+                using SqlConnection _cnxNotAsign = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand _cmdNotAsign = new SqlCommand("SWIFT_SP_GET_PRESALE_WAREHOUSES", _cnxNotAsign);
                 _cmdNotAsign.CommandType = CommandType.StoredProcedure;
                 _cnxNotAsign.Open();
@@ -164,7 +165,7 @@ namespace SwiftExpressWS
             DataSet dataSetNotAsign = new DataSet();
             try
             {
-                SqlConnection _cnxNotAsign = new SqlConnection(cn);
+                using SqlConnection _cnxNotAsign = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand _cmdNotAsign = new SqlCommand("SWIFT_SP_GET_ERP_WAREHOUSE", _cnxNotAsign);
                 _cmdNotAsign.CommandType = CommandType.StoredProcedure;
                 _cnxNotAsign.Open();
@@ -190,7 +191,7 @@ namespace SwiftExpressWS
             DataSet dataSet = new DataSet();
             try
             {
-                SqlConnection _cnx = new SqlConnection(cn);
+                using SqlConnection _cnx = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 _cnx.Open();
                 SqlCommand _cmdGet = new SqlCommand("SELECT * FROM SWIFT_VIEW_WAREHOUSES WHERE CODE_WAREHOUSE=@CODE_WAREHOUSE", _cnx);
                 _cmdGet.Parameters.Add("@CODE_WAREHOUSE", SqlDbType.NChar).Value = param;
@@ -210,7 +211,7 @@ namespace SwiftExpressWS
         [WebMethod]
         public void InsertWarehouse(String cn, String codeWarehouse, String descriptionWarehouse, string weatherWarehouse, String statusWarehouse, String lastUpdate, String lastUpdateBy, int warehouseextern, String barcode, String sdescription, int type, string erp, string address, string gps, int distributionCenterId, string codeWarehouse3pl)
         {
-            SqlConnection _cnx = new SqlConnection(cn);
+            using SqlConnection _cnx = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             SqlCommand _cmd = new SqlCommand("SWIFT_SP_INSERTWAREHOUSE", _cnx);
             _cmd.CommandType = CommandType.StoredProcedure;
             SqlParameter prmCODE_WAREHOUSE = _cmd.CreateParameter();
@@ -283,7 +284,7 @@ namespace SwiftExpressWS
         [WebMethod]
         public void UpdateWarehouse(String cn, String warehouse, String descriptionWarehouse, string weatherWarehouse, String statusWarehouse, String lastUpdate, String lastUpdateBy, int warehouseextern, String barcode, String sdescription, int type, string erp, string address, string gps, int distributionCenterId, string codeWarehouse3pl)
         {
-            SqlConnection _cnx = new SqlConnection(cn);
+            using SqlConnection _cnx = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             SqlCommand _cmd = new SqlCommand("SWIFT_SP_UPDATEWAREHOUSE", _cnx);
             _cmd.CommandType = CommandType.StoredProcedure;
             SqlParameter prmCODE_WAREHOUSE = _cmd.CreateParameter();
@@ -357,7 +358,7 @@ namespace SwiftExpressWS
         {
             try
             {
-                SqlConnection _cnx = new SqlConnection(cn);
+                using SqlConnection _cnx = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand _cmd = new SqlCommand("SWIFT_SP_DELETEWAREHOUSE", _cnx);
                 _cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter prmWAREHOUSE = _cmd.CreateParameter();

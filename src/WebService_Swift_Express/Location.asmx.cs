@@ -1,6 +1,7 @@
 using System;
 using System.Data.Common;
 using System.Data.SqlClient;
+using System.Configuration;
 using System.Data;
 using System.Web;
 using System.Web.Services;
@@ -24,7 +25,7 @@ namespace SwiftExpressWS.Location
             try
             {
                 // Cadena de Conexión
-                SqlConnection Conn = new SqlConnection(cn);
+                using SqlConnection Conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
                 // Abriendo la Conexión
                 Conn.Open();
@@ -64,7 +65,7 @@ namespace SwiftExpressWS.Location
             try
             {
                 // Cadena de Conexión
-                SqlConnection Conn = new SqlConnection(cn);
+                using SqlConnection Conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
                 // Abriendo la Conexión
                 Conn.Open();
@@ -103,7 +104,7 @@ namespace SwiftExpressWS.Location
             , string allowPicking, string lastUpdate, string lastUpdateBy, string barcode, string descripcion, string rack, string columna
             , string nivel, double metrosCuadrados, string pizo, string almacenamiento, string permiteReubicacion, string estatusUbicacion)
         {
-            SqlConnection Conn = new SqlConnection(cn);
+            using SqlConnection Conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
             SqlCommand Cmd = new SqlCommand("SWIFT_SP_INSERTLOCATION", Conn);
             Cmd.CommandType = CommandType.StoredProcedure;
@@ -190,7 +191,7 @@ namespace SwiftExpressWS.Location
             , string allowPicking, string lastUpdate, string lastUpdateBy, string barcode, string descripcion, string rack, string columna
             , string nivel, double metrosCuadrados, string pizo, string almacenamiento, string permiteReubicacion, string estatusUbicacion)
         {
-            SqlConnection Conn = new SqlConnection(cn);
+            using SqlConnection Conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
             SqlCommand Cmd = new SqlCommand("SWIFT_SP_UPDATELOCATION", Conn);
             Cmd.CommandType = CommandType.StoredProcedure;
@@ -280,7 +281,7 @@ namespace SwiftExpressWS.Location
             try
             {
                 // Cadena de Conexión
-                SqlConnection Conn = new SqlConnection(cn);
+                using SqlConnection Conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
                 // Abriendo la Conexión
                 Conn.Open();
@@ -320,7 +321,7 @@ namespace SwiftExpressWS.Location
         {
             try
             {
-                SqlConnection Conn = new SqlConnection(cn);
+                using SqlConnection Conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
                 SqlCommand Cmd = new SqlCommand("SWIFT_SP_DELETELOCATION", Conn)
                 {

@@ -118,7 +118,7 @@ namespace SwiftExpressWS.Login
             try
             {
                 // Cadena de Conexión
-                SqlConnection Conn = new SqlConnection(cn);
+                SqlConnection Conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand Cmd = new SqlCommand("SWIFT_SP_GET_PRIVILEGES", Conn);
                 Cmd.CommandType = CommandType.StoredProcedure;
 
@@ -141,6 +141,10 @@ namespace SwiftExpressWS.Login
                 pResult = ExceptionClassifier.HumanReadMessage(ex);
                 return null;
             }
+            finally
+            {
+                _connectionString.Close();
+            }
             return dtsPrivilegios;
         }
         #endregion
@@ -155,7 +159,7 @@ namespace SwiftExpressWS.Login
             try
             {
                 // Cadena de Conexión
-                SqlConnection Conn = new SqlConnection(cn);
+                SqlConnection Conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand Cmd = new SqlCommand("SWIFT_SP_GET_DEFAULT_CURRENCY", Conn);
                 Cmd.CommandType = CommandType.StoredProcedure;
 
@@ -171,6 +175,10 @@ namespace SwiftExpressWS.Login
                 pResult = ExceptionClassifier.HumanReadMessage(ex);
                 return null;
             }
+            finally
+            {
+                _connectionString.Close();
+            }
 
             return dtsLogin.Tables[0].Rows[0]["SYMBOL_CURRENCY"].ToString();
         }
@@ -183,7 +191,7 @@ namespace SwiftExpressWS.Login
             try
             {
                 // Cadena de Conexión
-                SqlConnection Conn = new SqlConnection(cn);
+                SqlConnection Conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand Cmd = new SqlCommand("SWIFT_SP_GET_PARAMETER", Conn);
                 Cmd.CommandType = CommandType.StoredProcedure;
 
@@ -209,6 +217,10 @@ namespace SwiftExpressWS.Login
                 pResult = ExceptionClassifier.HumanReadMessage(ex);
                 return null;
             }
+            finally
+            {
+                _connectionString.Close();
+            }
 
             return dtsLogin.Tables[0].Rows[0]["Value"].ToString();
         }
@@ -221,7 +233,7 @@ namespace SwiftExpressWS.Login
             try
             {
                 DataTable dtb = new DataTable("SWIFT_SP_VALIDATE_SESSION_USER");
-                SqlConnection objCon = new SqlConnection(cn);
+                SqlConnection objCon = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand objCommand = new SqlCommand("[SWIFT_VALIDATE_SESSION_USER]", objCon);
                 objCommand.CommandType = CommandType.StoredProcedure;
                 objCommand.Parameters.Add("@LOGIN_ID", System.Data.SqlDbType.VarChar, 100).Value = loginId;
@@ -251,7 +263,7 @@ namespace SwiftExpressWS.Login
             try
             {
                 DataTable dtb = new DataTable("SWIFT_SP_DELETE_SESSION_FROM_USER");
-                SqlConnection objCon = new SqlConnection(cn);
+                SqlConnection objCon = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand objCommand = new SqlCommand("[SWIFT_SP_DELETE_SESSION_FROM_USER]", objCon);
                 objCommand.CommandType = CommandType.StoredProcedure;
                 objCommand.Parameters.Add("@LOGIN", System.Data.SqlDbType.VarChar, 100).Value = loginId;
@@ -278,7 +290,7 @@ namespace SwiftExpressWS.Login
             try
             {
                 DataTable dtb = new DataTable("SWIFT_SP_DELETE_SESSION_FROM_USER");
-                SqlConnection objCon = new SqlConnection(cn);
+                SqlConnection objCon = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand objCommand = new SqlCommand("[SWIFT_SP_UPDATE_SESSION_ID_USER]", objCon);
                 objCommand.CommandType = CommandType.StoredProcedure;
                 objCommand.Parameters.Add("@LOGIN_ID", System.Data.SqlDbType.VarChar, 100).Value = loginId;
@@ -309,7 +321,7 @@ namespace SwiftExpressWS.Login
             try
             {
                 DataTable dtb = new DataTable("SWIFT_SP_VALIDATE_IF_IS_ACTIVE_SESSION");
-                SqlConnection objCon = new SqlConnection(cn);
+                SqlConnection objCon = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand objCommand = new SqlCommand("SWIFT_SP_VALIDATE_IF_IS_ACTIVE_SESSION", objCon);
                 objCommand.CommandType = CommandType.StoredProcedure;
                 objCommand.Parameters.Add("@LOGIN", System.Data.SqlDbType.VarChar, 100).Value = loginId;

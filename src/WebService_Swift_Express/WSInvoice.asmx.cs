@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
+using System.Configuration;
 using System.Web.Services;
 using MobilityScm.Verticial.Excepciones;
 
@@ -22,7 +23,7 @@ namespace SwiftExpressWS.Invoice
         /// <param name="pFechaIncio">Fecha de Inicio para buscar Facturas</param>
         /// <param name="pFechaFinal">Fecha Final para buscar Facturas</param>
         /// <param name="pResult">Retorno de información</param>
-        /// <param name="pCn">Cadena de Conexión a la BD</param>
+        /// <param name="pCn">Sin uso: la conexión es connectionString de Web.config</param>
         /// <returns>DataTable con la Factura encontrada, solamente devolverá la factura si la fecha lo permite</returns>
         [WebMethod]
         public DataTable GetInvoice(DateTime pFechaIncio, DateTime pFechaFinal, ref string pResult, string pCn)
@@ -32,7 +33,7 @@ namespace SwiftExpressWS.Invoice
 
             try
             {
-                using (SqlConnection objCon = new SqlConnection(pCn))
+                using (SqlConnection objCon = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand objCommand = new SqlCommand("SWIFT_SP_GET_INVOICE", objCon) { CommandType = CommandType.StoredProcedure };
 

@@ -104,6 +104,7 @@ sealed class Session(TcpClient client, int spid)
         {
             T.SqlBatch => await requests!.BatchAsync(msg.Payload),
             T.Rpc => await requests!.RpcAsync(msg.Payload),
+            T.TransMgr => await requests!.TransactionAsync(msg.Payload),
             _ => Unsupported(msg.Type),
         };
         o.Bytes(answer);

@@ -65,6 +65,29 @@ sealed class Requests(MySqlConnection db, int spid)
         return o.ToArray();
     }
 
+    /// <summary>Transaction manager request (SqlTransaction): begins, commits or rolls back a MariaDB transaction,
+    /// answered with the ENVCHANGE that carries the transaction descriptor.</summary>
+    public async Task<byte[]> TransactionAsync(byte[] payload)
+    {
+        var r = new TdsReader(payload);
+        r.SkipAllHeaders();
+        int type = r.U16();
+        var o = new TdsBuffer();
+        await Guard(o, "transaction request", T.Done, "", async () =>
+        {
+            string sql = type switch { 5 => "START TRANSACTION", 7 => "COMMIT", 8 => "ROLLBACK",
+                _ => throw new SqlError(50000, $"The SQL Server stand-in does not handle transaction requests of type {type}.") };
+            await using (var cmd = new MySqlCommand(sql, db)) await cmd.ExecuteNonQueryAsync();
+            if (type == 5) o.EnvChangeBytes(8, BitConverter.GetBytes(++transaction));
+            else o.EnvChangeBytes(type == 7 ? 9 : 10, [], BitConverter.GetBytes(transaction));
+            o.Done(T.Done, 0, 0, 0);
+        });
+        return o.ToArray();
+    }
+
+    /// <summary>The descriptor of the session's last transaction.</summary>
+    long transaction;
+
     static string ProcIdName(int id) => id == 10 ? "sp_executesql" : throw new SqlError(2812, $"Could not find stored procedure with ProcID {id}.");
 
     /// <summary>Runs work; on an error drops a half-written token and ends the request with ERROR and DONE(error).</summary>
@@ -175,7 +198,7 @@ sealed class Requests(MySqlConnection db, int spid)
                 cmd.CommandText = "SELECT " + string.Join(", ", outs.Select(x => x.Var));
                 await using var rd = await cmd.ExecuteReaderAsync();
                 await rd.ReadAsync();
-                for (int i = 0; i < outs.Count; i++) values[i] = rd.IsDBNull(i) ? null : rd.GetValue(i);
+                for (int i = 0; i < outs.Count; i++) values[i] = rd.IsDBNull(i) ? null : outs[i].P.Fit(rd.GetValue(i));
             }
             o.ReturnStatus(0);
             for (int i = 0; i < outs.Count; i++)

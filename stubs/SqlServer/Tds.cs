@@ -63,9 +63,11 @@ sealed class TdsBuffer
         U8(type); BVarChar(newValue); BVarChar(oldValue);
     }
 
-    public void EnvChangeBytes(int type, byte[] newValue)
+    public void EnvChangeBytes(int type, byte[] newValue, byte[]? oldValue = null)
     {
-        U8(T.EnvChange); U16(1 + 1 + newValue.Length + 1); U8(type); U8(newValue.Length); Bytes(newValue); U8(0);
+        oldValue ??= [];
+        U8(T.EnvChange); U16(1 + 1 + newValue.Length + 1 + oldValue.Length); U8(type);
+        U8(newValue.Length); Bytes(newValue); U8(oldValue.Length); Bytes(oldValue);
     }
 
     public void LoginAck()
@@ -284,6 +286,13 @@ sealed class RpcParam
     public object? Value;
     public bool IsOutput => (Status & 1) != 0;
     public bool IsDefault => (Status & 2) != 0;
+
+    /// <summary>An OUTPUT text value cut to the length the caller declared, as SQL Server assigns it to the parameter.</summary>
+    public object? Fit(object? value)
+    {
+        int chars = TypeId is 0xE7 or 0xEF ? MaxLen / 2 : TypeId is 0xA7 or 0xAF ? MaxLen : int.MaxValue;
+        return MaxLen != 0xFFFF && value != null && TdsType.ToText(value) is var s && s.Length > chars ? s[..chars] : value;
+    }
 
     /// <summary>The type an OUTPUT value goes back in: the caller's own type (strings as NVARCHAR).</summary>
     public TdsType OutputType(object? value) => TypeId switch

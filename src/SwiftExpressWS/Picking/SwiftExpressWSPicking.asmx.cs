@@ -3,6 +3,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
+using System.Configuration;
 using System.Web;
 using System.Web.Services;
 
@@ -21,7 +22,7 @@ namespace SwiftExpressWS.Picking
         {
             try
             {
-                SqlConnection conn = new SqlConnection(cs);
+                using SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand varCommand = new SqlCommand("SWIFT_SP_UPDATE_TEMP_PICKING_HEADER", conn);
                 varCommand.CommandType = CommandType.StoredProcedure;
 
@@ -95,7 +96,7 @@ namespace SwiftExpressWS.Picking
 
             try
             {
-                var conn = new SqlConnection(cn);
+                using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand varComand = new SqlCommand("SWIFT_SP_GET_SAP_PICKING", conn);
                 varComand.CommandType = CommandType.StoredProcedure;
 
@@ -127,7 +128,7 @@ namespace SwiftExpressWS.Picking
         {
             try
             {
-                SqlConnection varConn = new SqlConnection(cs);
+                using SqlConnection varConn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand varComando = new SqlCommand("SWIFT_UPDATE_PICKING", varConn);
                 varComando.CommandType = CommandType.StoredProcedure;
 
@@ -166,7 +167,7 @@ namespace SwiftExpressWS.Picking
         {
             try
             {
-                SqlConnection varConn = new SqlConnection(cn);
+                using SqlConnection varConn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand varComando = new SqlCommand("SWIFT_SP_UNLOCK_PICKING", varConn);
                 varComando.CommandType = CommandType.StoredProcedure;
 
@@ -211,7 +212,7 @@ namespace SwiftExpressWS.Picking
         {
             try
             {
-                SqlConnection varConn = new SqlConnection(cn);
+                using SqlConnection varConn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand varComando = new SqlCommand("SWIFT_SP_UPDATE_PICKING_FREIGHT", varConn);
                 varComando.CommandType = CommandType.StoredProcedure;
 
@@ -248,7 +249,7 @@ namespace SwiftExpressWS.Picking
 
             try
             {
-                var conn = new SqlConnection(cs);
+                using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand varCommand = new SqlCommand("SWIFT_GET_PICKING_PANEL_RECEPTION", conn);
                 varCommand.CommandType = CommandType.StoredProcedure;
 
@@ -283,7 +284,7 @@ namespace SwiftExpressWS.Picking
         {
             DataSet varDataSet = new DataSet();
 
-            var conn = new SqlConnection(cs);
+            using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
 
@@ -323,7 +324,7 @@ namespace SwiftExpressWS.Picking
         {
             try
             {
-                SqlConnection varConn = new SqlConnection(cs);
+                using SqlConnection varConn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand varCommand = new SqlCommand("SWIFT_SP_INSERT_TEMP_HEADER_PICKING", varConn);
                 varCommand.CommandType = CommandType.StoredProcedure;
 
@@ -395,7 +396,7 @@ namespace SwiftExpressWS.Picking
         {
             DataSet varDataSet = new DataSet();
 
-            var conn = new SqlConnection(cs);
+            using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
 
@@ -423,7 +424,7 @@ namespace SwiftExpressWS.Picking
         {
             DataSet varDataSet = new DataSet();
 
-            var conn = new SqlConnection(cs);
+            using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
 
@@ -451,7 +452,7 @@ namespace SwiftExpressWS.Picking
         {
             DataSet varDataSet = new DataSet();
 
-            var conn = new SqlConnection(cs);
+            using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 conn.Open();
@@ -479,7 +480,7 @@ namespace SwiftExpressWS.Picking
         {
             try
             {
-                SqlConnection varConn = new SqlConnection(cs);
+                using SqlConnection varConn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand varComando = new SqlCommand("SWIFT_SP_INSERT_DETAIL_PICKING", varConn);
                 varComando.CommandType = CommandType.StoredProcedure;
 
@@ -532,7 +533,7 @@ namespace SwiftExpressWS.Picking
 
             try
             {
-                var conn = new SqlConnection(cs);
+                using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
                 SqlCommand varCommand = new SqlCommand("SWIFT_GET_PICKING_DETAIL_FOR_PICKING_HEADER", conn);
                 varCommand.CommandType = CommandType.StoredProcedure;
@@ -567,7 +568,7 @@ namespace SwiftExpressWS.Picking
         {
             try
             {
-                SqlConnection varConn = new SqlConnection(cs);
+                using SqlConnection varConn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand varCommand = new SqlCommand("SWIFT_INSERT_IN_PICKING_HEADER", varConn);
                 varCommand.CommandType = CommandType.StoredProcedure;
 
@@ -611,7 +612,7 @@ namespace SwiftExpressWS.Picking
         {
             try
             {
-                var varConn = new SqlConnection(cs);
+                using var varConn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand varCommand = new SqlCommand("SWIFT_INSERT_IN_PICKING_DETAIL", varConn);
                 varCommand.CommandType = CommandType.StoredProcedure;
 
@@ -645,7 +646,7 @@ namespace SwiftExpressWS.Picking
         {
             try
             {
-                var varConn = new SqlConnection(cs);
+                using var varConn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand varCommand = new SqlCommand("SWIFT_GET_ULTIMATE_VALUE_IN_HEADER_PICKING", varConn);
                 varCommand.CommandType = CommandType.StoredProcedure;
 
@@ -679,7 +680,7 @@ namespace SwiftExpressWS.Picking
         {
             try
             {
-                var varConn = new SqlConnection(cs);
+                using var varConn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand varCommand = new SqlCommand("SWIFT_DELETE_TEMP_PICKING", varConn);
                 varCommand.CommandType = CommandType.StoredProcedure;
 
@@ -713,7 +714,7 @@ namespace SwiftExpressWS.Picking
         {
             try
             {
-                var varConn = new SqlConnection(cs);
+                using var varConn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand varCommand = new SqlCommand("SWIFT_UPDATE_DETAIL_PICKING", varConn);
                 varCommand.CommandType = CommandType.StoredProcedure;
 
@@ -763,7 +764,7 @@ namespace SwiftExpressWS.Picking
         {
             try
             {
-                var varConn = new SqlConnection(cs);
+                using var varConn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand varCommand = new SqlCommand("SWIFT_DELETE_DETAIL_PICKING", varConn);
                 varCommand.CommandType = CommandType.StoredProcedure;
 
@@ -799,7 +800,7 @@ namespace SwiftExpressWS.Picking
 
             try
             {
-                using (SqlConnection vConn = new SqlConnection(pCn))
+                using (SqlConnection vConn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand vCommand = new SqlCommand("SWIFT_SP_INSERT_PICKING_HEADER", vConn);
 
@@ -840,7 +841,7 @@ namespace SwiftExpressWS.Picking
         {
             try
             {
-                using (SqlConnection vConn = new SqlConnection(pCn))
+                using (SqlConnection vConn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand vCommand = new SqlCommand("SWIFT_SP_INSERT_PICKING_DETAIL", vConn);
 
@@ -879,7 +880,7 @@ namespace SwiftExpressWS.Picking
 
             try
             {
-                var conn = new SqlConnection(cs);
+                using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand varCommand = new SqlCommand("SWIFT_SP_VALIDATE_PICKING_UNLOCK", conn);
                 varCommand.CommandType = CommandType.StoredProcedure;
 
@@ -938,7 +939,7 @@ namespace SwiftExpressWS.Picking
             DataTable vResDataTable = new DataTable("GetDocErpPicking");
             try
             {
-                using (SqlConnection vConn = new SqlConnection(pCn))
+                using (SqlConnection vConn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand vCommand = new SqlCommand("SWIFT_SP_GET_ERP_DOCS_FOR_PICKING", vConn);
 
@@ -973,7 +974,7 @@ namespace SwiftExpressWS.Picking
 
             try
             {
-                var conn = new SqlConnection(cn);
+                using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand varComand = new SqlCommand("SWIFT_SP_GET_SAP_PICKING_ITR", conn);
                 varComand.CommandType = CommandType.StoredProcedure;
 
@@ -1000,7 +1001,7 @@ namespace SwiftExpressWS.Picking
         {
             try
             {
-                using (SqlConnection vConn = new SqlConnection(pCn))
+                using (SqlConnection vConn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand vCommand = new SqlCommand("SWIFT_SP_SONDA_INVENTORY_TRANSFER", vConn);
                     vCommand.CommandType = CommandType.StoredProcedure;

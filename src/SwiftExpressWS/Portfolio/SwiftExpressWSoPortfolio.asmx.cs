@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
+using System.Configuration;
 using System.Web.Services;
 using System.ComponentModel;
 using MobilityScm.Verticial.Excepciones;
@@ -17,7 +18,7 @@ namespace SwiftExpressWS.Portfolio
         {
             try
             {
-                using (SqlConnection oSqlConnection = new SqlConnection(pCn))
+                using (SqlConnection oSqlConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand oSqlCommand = new SqlCommand("SWIFT_SP_INSERT_PORTFOLIO", oSqlConnection);
                     oSqlCommand.CommandType = CommandType.StoredProcedure;
@@ -50,7 +51,7 @@ namespace SwiftExpressWS.Portfolio
         {
             try
             {
-                using (SqlConnection oSqlConnection = new SqlConnection(pCn))
+                using (SqlConnection oSqlConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand oSqlCommand = new SqlCommand("SWIFT_SP_UPDATE_PORTFOLIO", oSqlConnection);
                     oSqlCommand.CommandType = CommandType.StoredProcedure;
@@ -83,7 +84,7 @@ namespace SwiftExpressWS.Portfolio
         {
             try
             {
-                using (SqlConnection oSqlConnection = new SqlConnection(pCn))
+                using (SqlConnection oSqlConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand oSqlCommand = new SqlCommand("SWIFT_SP_DELETE_PORTFOLIO", oSqlConnection);
                     oSqlCommand.CommandType = CommandType.StoredProcedure;
@@ -114,7 +115,7 @@ namespace SwiftExpressWS.Portfolio
             DataTable oResultset = new DataTable("GetPortFolio");
             try
             {
-                using (SqlConnection oSqlConnection = new SqlConnection(pCn))
+                using (SqlConnection oSqlConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand oSqlCommand = new SqlCommand("SELECT * FROM SWIFT_VIEW_PORTFOLIO", oSqlConnection);
                     oSqlCommand.CommandType = CommandType.Text;
@@ -146,7 +147,7 @@ namespace SwiftExpressWS.Portfolio
         {
             try
             {
-                using (SqlConnection oSqlConnection = new SqlConnection(pCn))
+                using (SqlConnection oSqlConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand oSqlCommand = new SqlCommand("SWIFT_SP_INSERT_PORTFOLIO_BY_SELLER", oSqlConnection);
                     oSqlCommand.CommandType = CommandType.StoredProcedure;
@@ -177,7 +178,7 @@ namespace SwiftExpressWS.Portfolio
         {
             try
             {
-                using (SqlConnection oSqlConnection = new SqlConnection(pCn))
+                using (SqlConnection oSqlConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand oSqlCommand = new SqlCommand("SWIFT_SP_DELETE_PORTFOLIO_BY_SELLER", oSqlConnection);
                     oSqlCommand.CommandType = CommandType.StoredProcedure;
@@ -207,7 +208,7 @@ namespace SwiftExpressWS.Portfolio
         {
             try
             {
-                using (SqlConnection oSqlConnection = new SqlConnection(pCn))
+                using (SqlConnection oSqlConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand oSqlCommand = new SqlCommand("SWIFT_SP_DELETE_ALL_PORTFOLIO_BY_SELLER", oSqlConnection);
                     oSqlCommand.CommandType = CommandType.StoredProcedure;
@@ -238,7 +239,7 @@ namespace SwiftExpressWS.Portfolio
             DataTable oResultset = new DataTable("GetPortFolioSellerAvailable");
             try
             {
-                using (SqlConnection oSqlConnection = new SqlConnection(pCn))
+                using (SqlConnection oSqlConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand oSqlCommand = new SqlCommand("SWIFT_SP_GET_PORTFOLIO_SELLERS_AVAILABLE", oSqlConnection);
                     oSqlCommand.CommandType = CommandType.StoredProcedure;
@@ -270,7 +271,7 @@ namespace SwiftExpressWS.Portfolio
             DataTable oResultset = new DataTable("GetPortFolioSellerAssigned");
             try
             {
-                using (SqlConnection oSqlConnection = new SqlConnection(pCn))
+                using (SqlConnection oSqlConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand oSqlCommand = new SqlCommand("SWIFT_SP_GET_PORTFOLIO_SELLERS_ASSIGNED", oSqlConnection);
                     oSqlCommand.CommandType = CommandType.StoredProcedure;
@@ -303,7 +304,7 @@ namespace SwiftExpressWS.Portfolio
         {
             try
             {
-                using (SqlConnection oSqlConnection = new SqlConnection(pCn))
+                using (SqlConnection oSqlConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand oSqlCommand = new SqlCommand("SWIFT_SP_INSERT_PORTFOLIO_BY_SKU", oSqlConnection);
                     oSqlCommand.CommandType = CommandType.StoredProcedure;
@@ -334,7 +335,7 @@ namespace SwiftExpressWS.Portfolio
         {
             try
             {
-                using (SqlConnection oSqlConnection = new SqlConnection(pCn))
+                using (SqlConnection oSqlConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand oSqlCommand = new SqlCommand("SWIFT_SP_DELETE_PORTFOLIO_BY_SKU", oSqlConnection);
                     oSqlCommand.CommandType = CommandType.StoredProcedure;
@@ -365,7 +366,7 @@ namespace SwiftExpressWS.Portfolio
         {
             try
             {
-                using (SqlConnection oSqlConnection = new SqlConnection(pCn))
+                using (SqlConnection oSqlConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand oSqlCommand = new SqlCommand("SWIFT_SP_DELETE_ALL_PORTFOLIO_BY_SKU", oSqlConnection);
                     oSqlCommand.CommandType = CommandType.StoredProcedure;
@@ -396,7 +397,7 @@ namespace SwiftExpressWS.Portfolio
             DataTable oResultset = new DataTable("GetPortFolioSkuAvailable");
             try
             {
-                using (SqlConnection oSqlConnection = new SqlConnection(pCn))
+                using (SqlConnection oSqlConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand oSqlCommand = new SqlCommand("SWIFT_SP_GET_PORTFOLIO_SKU_AVAILABLE", oSqlConnection);
                     oSqlCommand.CommandType = CommandType.StoredProcedure;
@@ -428,7 +429,7 @@ namespace SwiftExpressWS.Portfolio
             DataTable oResultset = new DataTable("GetPortFolioSkuAssigned");
             try
             {
-                using (SqlConnection oSqlConnection = new SqlConnection(pCn))
+                using (SqlConnection oSqlConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand oSqlCommand = new SqlCommand("SWIFT_SP_GET_PORTFOLIO_SKU_ASSIGNED", oSqlConnection);
                     oSqlCommand.CommandType = CommandType.StoredProcedure;

@@ -1,6 +1,7 @@
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
+using System.Configuration;
 using System.Web.Services;
 using MobilityScm.Verticial.Excepciones;
 using System;
@@ -18,7 +19,7 @@ namespace SwiftExpressWS.Classification
             var lDt = new DataSet();
             try
             {
-                var conn = (new SqlConnection(cn));
+                using var conn = (new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()));
 
                 var cmdd = new SqlCommand("SWIFT_GET_CLASSIFICATION", conn) { CommandType = CommandType.StoredProcedure };
 
@@ -55,7 +56,7 @@ namespace SwiftExpressWS.Classification
 
             try
             {
-                var conn = new SqlConnection(cn);
+                using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
                 conn.Open();
 
@@ -84,7 +85,7 @@ namespace SwiftExpressWS.Classification
             var lDt = new DataSet();
             try
             {
-                var conn = new SqlConnection(cn);
+                using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 conn.Open();
 
                 var cmdd2 = new SqlCommand("SELECT * FROM SWIFT_VIEW_ALL_CLASSIFICATION", conn) { CommandType = CommandType.Text };
@@ -111,7 +112,7 @@ namespace SwiftExpressWS.Classification
             if (pResult == null) throw new ArgumentNullException("pResult");
             try
             {
-                var conn = new SqlConnection(cn);
+                using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
                 var cmdd = new SqlCommand("SWIFT_SP_DELETECLASSIFICATION", conn) { CommandType = CommandType.StoredProcedure };
 
@@ -155,7 +156,7 @@ namespace SwiftExpressWS.Classification
         {
             try
             {
-                var conn = new SqlConnection(cn);
+                using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
                 var cmdd = new SqlCommand("SWIFT_SP_INSERTCLASSIFICATION", conn) { CommandType = CommandType.StoredProcedure };
 
@@ -218,7 +219,7 @@ namespace SwiftExpressWS.Classification
         {
             try
             {
-                var conn = new SqlConnection(cn);
+                using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
                 var cmdd = new SqlCommand("SWIFT_SP_UPDATECLASSIFICATION", conn) { CommandType = CommandType.StoredProcedure };
 
@@ -287,7 +288,7 @@ namespace SwiftExpressWS.Classification
         public DataSet GetClassificationReception(string cs, ref string pResult)
         {
             var pds = new DataSet();
-            var conn = new SqlConnection(cs);
+            using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
            
 
             try

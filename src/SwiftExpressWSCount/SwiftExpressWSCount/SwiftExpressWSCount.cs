@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
+using System.Configuration;
 using System.Web.Services;
 using MobilityScm.Verticial.Excepciones;
 
@@ -16,7 +17,7 @@ namespace SwiftExpressWS.Count
         public DataSet GetWarehouseCount(string cn, string warehouse, ref string pResult)
         {
             var lDt = new DataSet();
-            var conn = new SqlConnection(cn);
+            using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
         
             try
             {
@@ -53,7 +54,7 @@ namespace SwiftExpressWS.Count
         public DataSet InsertCountHeader(string cn, string countType, string countName, string countAssignedTo, string assignedBy, string seq)
         {
             var pData = new DataSet();
-            var conn = new SqlConnection(cn);
+            using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
         
             try
             {
@@ -108,7 +109,7 @@ namespace SwiftExpressWS.Count
         {
             try
             {
-                var conn = new SqlConnection(cn);
+                using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
                 var cmdd = new SqlCommand("SWIFT_SP_UPDATE_USER_COUNT", conn) { CommandType = CommandType.StoredProcedure };
 
@@ -149,7 +150,7 @@ namespace SwiftExpressWS.Count
         {
             try
             {
-                var conn = new SqlConnection(cn);
+                using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
                 var cmdd = new SqlCommand("SWIFT_SP_CANCEL_COUNT", conn) { CommandType = CommandType.StoredProcedure };
 
@@ -187,7 +188,7 @@ namespace SwiftExpressWS.Count
         {
             try
             {
-                var conn = new SqlConnection(cn);
+                using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
                 var cmdd = new SqlCommand("SWIFT_SP_DELETE_COUNT_DETAIL", conn) { CommandType = CommandType.StoredProcedure };
 
@@ -227,7 +228,7 @@ namespace SwiftExpressWS.Count
         {
             try
             {
-                var conn = new SqlConnection(cn);
+                using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
                 var cmdd = new SqlCommand("SWIFT_SP_INSERT_COUNT_DETAIL", conn) { CommandType = CommandType.StoredProcedure };
               
@@ -316,7 +317,7 @@ namespace SwiftExpressWS.Count
         public DataSet GetBatchCount(string cn, string batch, ref string pResult)
         {
             var lDt = new DataSet();
-            var conn = new SqlConnection(cn);
+            using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
         
             try
             {
@@ -351,7 +352,7 @@ namespace SwiftExpressWS.Count
         public DataSet GetLocationCount(string cn, string location, ref string pResult)
         {
             var lDt = new DataSet();
-            var conn = new SqlConnection(cn);
+            using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
           
             try
             {
@@ -392,7 +393,7 @@ namespace SwiftExpressWS.Count
 
             try
             {
-                var conn = new SqlConnection(cn);
+                using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
                 conn.Open();
 
@@ -421,7 +422,7 @@ namespace SwiftExpressWS.Count
             {
                 var pData = new DataSet();
 
-                var conn = new SqlConnection(cn);
+                using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
                 conn.Open();
 
@@ -459,7 +460,7 @@ namespace SwiftExpressWS.Count
         [WebMethod]
         public DataSet GetCountHeaderById(string cn, string countId, ref string pResult)
         {
-            var conn = new SqlConnection(cn);
+            using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 var pData = new DataSet();

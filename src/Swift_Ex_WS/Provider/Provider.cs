@@ -3,6 +3,7 @@ using System.Web;
 using System.Web.Services;
 using System.Xml.Serialization;
 using System.Data.SqlClient;
+using System.Configuration;
 using System.Data;
 using System.Data.Common;
 using MobilityScm.Verticial.Excepciones;
@@ -20,7 +21,7 @@ namespace SwiftExpressWS.Provider
             DataSet dt = new DataSet();
             try
             {
-                SqlConnection con = new SqlConnection(cn);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 con.Open();
 
                 SqlCommand loadData = new SqlCommand("SELECT * FROM SWIFT_VIEW_PROVIDERS", con);
@@ -44,7 +45,7 @@ namespace SwiftExpressWS.Provider
             DataSet dt = new DataSet();
             try
             {
-                SqlConnection con = new SqlConnection(cn);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 con.Open();
 
                 SqlCommand loadData = new SqlCommand("SELECT * FROM SWIFT_VIEW_PROVIDERS WHERE CODE_PROVIDER= @CODE_PROVIDER", con);
@@ -68,7 +69,7 @@ namespace SwiftExpressWS.Provider
         {
             try
             {
-                SqlConnection con = new SqlConnection(cn);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand sp = new System.Data.SqlClient.SqlCommand("SWIFT_SP_UPDATEPROVIDER", con);
                 sp.CommandType = CommandType.StoredProcedure;
                 SqlParameter oSqlParameterP1 = sp.CreateParameter();
@@ -115,7 +116,7 @@ namespace SwiftExpressWS.Provider
         {
             try
             {
-                SqlConnection con = new SqlConnection(cn);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand sp = new System.Data.SqlClient.SqlCommand("SWIFT_SP_INSERTPROVIDER", con);
                 sp.CommandType = CommandType.StoredProcedure;
                 SqlParameter oSqlParameterP1 = sp.CreateParameter();
@@ -163,7 +164,7 @@ namespace SwiftExpressWS.Provider
             if (pResult == null) throw new ArgumentNullException("pResult");
             try
             {
-                SqlConnection con = new SqlConnection(cn);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand sp = new SqlCommand("SWIFT_SP_DELETEPROVIDER", con);
                 sp.CommandType = CommandType.StoredProcedure;
                 SqlParameter oSqlParameterSUPPLIER = sp.CreateParameter();

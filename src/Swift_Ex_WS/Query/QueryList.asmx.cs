@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
+using System.Configuration;
 using System.Web.Services;
 using System.Xml.Serialization;
 using MobilityScm.Verticial.Excepciones;
@@ -21,7 +22,7 @@ namespace SwiftExpressWS.QueryList
             try
             {
                 DataSet dt = new DataSet();
-                SqlConnection con = new SqlConnection(cn);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_SP_GET_QUERY_LIST", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 if (LoginId != "")
@@ -50,7 +51,7 @@ namespace SwiftExpressWS.QueryList
             try
             {
                 DataSet dt = new DataSet();
-                SqlConnection con = new SqlConnection(cn);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_GET_GRIDS_LAYOUT_BY_QUERY_LIST", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter oSqlParameter = cmd.CreateParameter();
@@ -80,7 +81,7 @@ namespace SwiftExpressWS.QueryList
             try
             {
                 DataSet dt = new DataSet();
-                SqlConnection con = new SqlConnection(cn);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_SP_GET_ROLE", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 con.Open();
@@ -102,7 +103,7 @@ namespace SwiftExpressWS.QueryList
             try
             {
                 DataSet dt = new DataSet();
-                SqlConnection con = new SqlConnection(cn);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_SP_EXECUTE_QUERY_FROM_QUERY_LIST", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter oSqlParameter = cmd.CreateParameter();
@@ -136,7 +137,7 @@ namespace SwiftExpressWS.QueryList
             if (pResult == null) throw new ArgumentNullException("pResult");
             try
             {
-                SqlConnection con = new SqlConnection(cn);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand sp = new SqlCommand("SWIFT_INSERT_OR_UPDATE_QUERY_LIST_BY_ROLE", con);
                 sp.CommandType = CommandType.StoredProcedure;
                 SqlParameter oSqlParameterQueryListID = sp.CreateParameter();
@@ -172,7 +173,7 @@ namespace SwiftExpressWS.QueryList
             try
             {
                 DataSet dt = new DataSet();
-                SqlConnection con = new SqlConnection(cn);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_GET_ROLE_BY_QUERY_LIST", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter oSqlParameter = cmd.CreateParameter();
@@ -199,7 +200,7 @@ namespace SwiftExpressWS.QueryList
             try
             {
                 DataSet dt = new DataSet();
-                SqlConnection con = new SqlConnection(cn);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_SP_GET_ROLE_ACCESS", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter SqlParameterLoginID = cmd.CreateParameter();
@@ -229,7 +230,7 @@ namespace SwiftExpressWS.QueryList
             if (pResult == null) throw new ArgumentNullException("pResult");
             try
             {
-                SqlConnection con = new SqlConnection(cn);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand sp = new SqlCommand("SWIFT_INSERT_OR_UPDATE_QUERY_LIST_BY_GRIDS_LAYOUT", con);
                 sp.CommandType = CommandType.StoredProcedure;
                 SqlParameter paramQueryListId = sp.CreateParameter();

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
+using System.Configuration;
 using System.Web;
 using System.Web.Services;
 
@@ -22,7 +23,7 @@ namespace SwiftExpressWS.Manifest
 
             try
             {
-                SqlConnection cn = new SqlConnection(cs);
+                using SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_GET_PICKING", cn);
 
                 cmd.CommandType = CommandType.StoredProcedure;
@@ -46,7 +47,7 @@ namespace SwiftExpressWS.Manifest
             ref string pResult)
         {
             DataSet ds = new DataSet();
-            SqlConnection cnn = new SqlConnection(cn);
+            using SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 cnn.Open();
@@ -88,7 +89,7 @@ namespace SwiftExpressWS.Manifest
         {
             try
             {
-                SqlConnection cnn = new SqlConnection(cs);
+                using SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_INSERT_IN_HEADER_MANIFEST", cnn);
 
                 cmd.CommandType = CommandType.StoredProcedure;
@@ -125,6 +126,7 @@ namespace SwiftExpressWS.Manifest
                 parameterHeaderManifest.Value = 0;
 
                 parameterResult.ParameterName = "@pResult";
+                parameterResult.Size = 250;
                 parameterResult.Direction = ParameterDirection.Output;
                 parameterResult.Value = "";
 
@@ -165,7 +167,7 @@ namespace SwiftExpressWS.Manifest
 
             try
             {
-                SqlConnection cn = new SqlConnection(cs);
+                using SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_GET_HEADER_NUMBER_MANIFEST", cn);
 
                 cmd.CommandType = CommandType.StoredProcedure;
@@ -191,7 +193,7 @@ namespace SwiftExpressWS.Manifest
 
             try
             {
-                SqlConnection cn = new SqlConnection(cs);
+                using SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_GET_ALL_DETAIL_MANIFEST", cn);
 
                 cmd.CommandType = CommandType.StoredProcedure;
@@ -220,13 +222,15 @@ namespace SwiftExpressWS.Manifest
         [WebMethod]
         public string InsertIntoManifestDetail(int codeHeaderManifest, DataSet dsPicking, string lastUpdateBy, string cs)
         {
-            SqlConnection cn = new SqlConnection(cs);
+            using SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
             try
             {
+                cn.Open();
+                SqlTransaction transaction = cn.BeginTransaction();
                 foreach (DataRow dr in dsPicking.Tables[0].Rows)
                 {
-                    SqlCommand cmd = new SqlCommand("SWIFT_INSERT_DETAIL_MANIFEST", cn);
+                    SqlCommand cmd = new SqlCommand("SWIFT_INSERT_DETAIL_MANIFEST", cn, transaction);
                     cmd.CommandType = CommandType.StoredProcedure;
 
                     SqlParameter pCodeManifest = cmd.CreateParameter();
@@ -266,13 +270,10 @@ namespace SwiftExpressWS.Manifest
                     cmd.Parameters.Add(pDocSapPicking);
                     cmd.Parameters.Add(pType);
 
-                    cn.Open();
-
                     cmd.ExecuteNonQuery();
-
-                    cn.Close();
                 }
-
+                transaction.Commit();
+                cn.Close();
 
                 return "OK";
             }
@@ -293,7 +294,7 @@ namespace SwiftExpressWS.Manifest
 
             try
             {
-                SqlConnection cn = new SqlConnection(cs);
+                using SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SELECT * FROM SWIFT_VIEW_ALL_DRIVER", cn);
 
                 cmd.CommandType = CommandType.Text;
@@ -322,7 +323,7 @@ namespace SwiftExpressWS.Manifest
             {
 
 
-                SqlConnection cn = new SqlConnection(cs);
+                using SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SELECT * FROM SWIFT_VIEW_ALL_VEHICLE", cn);
 
                 cmd.CommandType = CommandType.Text;
@@ -350,7 +351,7 @@ namespace SwiftExpressWS.Manifest
 
             try
             {
-                SqlConnection cn = new SqlConnection(cs);
+                using SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("sELECT * FROM SWIFT_VIEW_ALL_ROUTE", cn);
 
                 cmd.CommandType = CommandType.Text;
@@ -375,7 +376,7 @@ namespace SwiftExpressWS.Manifest
         {
             try
             {
-                SqlConnection cn = new SqlConnection(cs);
+                using SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_DELETE_PICKING_IN_MANIFEST", cn);
 
                 cmd.CommandType = CommandType.StoredProcedure;
@@ -411,7 +412,7 @@ namespace SwiftExpressWS.Manifest
         {
             try
             {
-                SqlConnection cn = new SqlConnection(cs);
+                using SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_UPDATE_HEADER_MANIFEST", cn);
 
                 cmd.CommandType = CommandType.StoredProcedure;
@@ -473,7 +474,7 @@ namespace SwiftExpressWS.Manifest
            ref string pResult)
         {
             DataSet ds = new DataSet();
-            SqlConnection cnn = new SqlConnection(cn);
+            using SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 cnn.Open();
@@ -513,7 +514,7 @@ namespace SwiftExpressWS.Manifest
           ref string pResult)
         {
             DataSet ds = new DataSet();
-            SqlConnection cnn = new SqlConnection(cn);
+            using SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 cnn.Open();
@@ -543,7 +544,7 @@ namespace SwiftExpressWS.Manifest
          ref string pResult)
         {
             DataSet ds = new DataSet();
-            SqlConnection cnn = new SqlConnection(cn);
+            using SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 cnn.Open();
@@ -580,7 +581,7 @@ namespace SwiftExpressWS.Manifest
 
             try
             {
-                SqlConnection cnn = new SqlConnection(cn);
+                using SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_SP_DELETEMANIFEST", cnn);
 
                 cmd.CommandType = CommandType.StoredProcedure;
@@ -614,7 +615,7 @@ namespace SwiftExpressWS.Manifest
           ref string pResult)
         {
             DataTable dt = new DataTable("MANIFEST_BY_CUSTOMER");
-            SqlConnection cnn = new SqlConnection(cn);
+            using SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 cnn.Open();
@@ -649,7 +650,7 @@ namespace SwiftExpressWS.Manifest
          ref string pResult)
         {
             DataTable dt = new DataTable("MANIFEST_BY_SKU");
-            SqlConnection cnn = new SqlConnection(cn);
+            using SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 cnn.Open();
@@ -680,7 +681,7 @@ namespace SwiftExpressWS.Manifest
         public DataSet GetDistributionCenter(string cn, ref string pResult)
         {
             DataSet ds = new DataSet();
-            SqlConnection cnn = new SqlConnection(cn);
+            using SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
             try
             {
@@ -709,7 +710,7 @@ namespace SwiftExpressWS.Manifest
             ref string pResult)
         {
             DataTable dt = new DataTable("DRIVER_AND_VEHICLE");
-            SqlConnection cnn = new SqlConnection(cn);
+            using SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 cnn.Open();

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Data;
 using System.Data.SqlClient;
+using System.Configuration;
 using System.Web;
 using System.Web.Services;
 using System.Xml.Serialization;
@@ -20,7 +21,7 @@ namespace SwiftExpressWS.Orders
         /// <summary>
         /// Retorna dataset con todos los pedidos creados en un rango de fechas
         /// </summary>
-        /// <param name="cn">Conexion a la base de datos SWIFT</param>        
+        /// <param name="cn">Sin uso: la conexión es connectionString de Web.config</param>        
         /// <param name="dbegin">Fecha inicial</param>
         /// <param name="dend">Fecha final</param>
         /// <returns>DataSet con todos los pedidos creados en el rango de fechas. En caso de error, retorna null</returns>
@@ -30,7 +31,7 @@ namespace SwiftExpressWS.Orders
             DataSet pResultado = new DataSet();
             try
             {
-                SqlConnection sqlcn = new SqlConnection(cn);
+                using SqlConnection sqlcn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 sqlcn.Open();
 
                 SqlCommand sqlcmd = new SqlCommand("SWIFT_SP_GET_ORDERS", sqlcn);
@@ -62,7 +63,7 @@ namespace SwiftExpressWS.Orders
         /// <summary>
         /// Retorna dataset con todos los skus de una determinada factura
         /// </summary>
-        /// <param name="cn">Conexion a la base de datos SWIFT</param>     
+        /// <param name="cn">Sin uso: la conexión es connectionString de Web.config</param>     
         /// <param name="tipo">Tipo de documento</param>
         /// <param name="resolucion">Resolución de la factura</param>
         /// <param name="serie">Serie de la factura</param>
@@ -72,7 +73,7 @@ namespace SwiftExpressWS.Orders
         public DataSet GetSkuByOrder(string cn, string tipo, string resolucion, string serie, string numero, ref string pResult)
         {
             DataSet pResultado = new DataSet();
-            SqlConnection sqlcn = new SqlConnection(cn);
+            using SqlConnection sqlcn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 sqlcn.Open();
@@ -117,14 +118,14 @@ namespace SwiftExpressWS.Orders
         /// Retorn la tabla de los pedidos afectados
         /// </summary>
         /// <param name="xml">Documentos a reiniciar</param>
-        /// <param name="cn">Conexion a la base de datos</param>
+        /// <param name="cn">Sin uso: la conexión es connectionString de Web.config</param>
         /// <param name="login">Usuario que realiza la operación</param>
         /// <returns>DATATABLE</returns>
         [WebMethod]
         public DataTable ResetSendErp(string xml, string cn, string login, ref string pResult)
        {
            DataTable dtDocument = new DataTable("Documents");
-           SqlConnection Conection = new SqlConnection(cn);
+           using SqlConnection Conection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 Conection.Open();

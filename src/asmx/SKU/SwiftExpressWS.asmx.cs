@@ -3,6 +3,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
+using System.Configuration;
 using System.Web.Services;
 
 namespace SwiftExpressWS.SKU
@@ -19,7 +20,7 @@ namespace SwiftExpressWS.SKU
         /// 2017/04/19 - 09:39
         /// Metodo que se usa para extraer todas las skus activas
         /// </summary>
-        /// <param name="cn">Variable con la conexión para llegar al DataBase </param>
+        /// <param name="cn">Sin uso: la conexión es connectionString de Web.config</param>
         /// <param name="pResult">Resultado de la consulta </param>
         /// 
         /// 2020/05/14 - Se agrego parámetro de login para filtrar skus por centro de distribución asignado
@@ -31,7 +32,7 @@ namespace SwiftExpressWS.SKU
 
             try
             {
-                SqlConnection conn = new SqlConnection(cn);
+                using SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 conn.Open();
                 SqlCommand com = new SqlCommand("SWIFT_SP_GET_SKU_WITH_INVETORY_BY_DISTRIBUTION_CENTER", conn);
                 com.CommandType = CommandType.StoredProcedure;
@@ -70,7 +71,7 @@ namespace SwiftExpressWS.SKU
 
             try
             {
-                SqlConnection conn = new SqlConnection(cn);
+                using SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 conn.Open();
 
                 SqlCommand miCommand = new SqlCommand("EXECUTE [SWIFT_SP_GET_FAMILY_SKU] ", conn);
@@ -103,7 +104,7 @@ namespace SwiftExpressWS.SKU
 
             try
             {
-                SqlConnection conn = new SqlConnection(cn);
+                using SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 conn.Open();
 
                 SqlCommand miCommand = new SqlCommand("EXECUTE [SWIFT_SP_GET_WEIGHT_UNIT]", conn);
@@ -127,7 +128,7 @@ namespace SwiftExpressWS.SKU
         /// 2017/04/19 - 10:00
         /// Metodo que se usa para extraer una sku por medio de su código sku
         /// </summary>
-        /// <param name="cn">variable que contiene la conexión para llegar al DataBase </param>
+        /// <param name="cn">Sin uso: la conexión es connectionString de Web.config</param>
         /// <param name="param">Valor del sku</param>
         /// <returns> Un dataset con la Sku solicitada
         /// </returns>
@@ -138,7 +139,7 @@ namespace SwiftExpressWS.SKU
 
             try
             {
-                SqlConnection conn = new SqlConnection(cn);
+                using SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 conn.Open();
 
                 SqlCommand com = new SqlCommand("SELECT * FROM SWIFT_VIEW_SKU WHERE CODE_SKU = @CODE_SKU", conn);
@@ -162,7 +163,7 @@ namespace SwiftExpressWS.SKU
         /// 2017/06/07 - 11:30
         /// Metodo que se usa para insertar un nuevo sku especificado
         /// </summary>
-        /// <param name="cn"></param
+        /// <param name="cn">Sin uso: la conexión es connectionString de Web.config</param
         /// >
         /// <param name="codeSku">Codigo de sku</param>
         /// <param name="descriptionSku">Descripcion de sku</param>
@@ -195,7 +196,7 @@ namespace SwiftExpressWS.SKU
 
             try
             {
-                SqlConnection conn = new SqlConnection(cn);
+                using SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand miCommand = new SqlCommand("SWIFT_SP_INSERTSKU", conn);
                 miCommand.CommandType = CommandType.StoredProcedure;
 
@@ -315,7 +316,7 @@ namespace SwiftExpressWS.SKU
         /// 2017/07/13 - 16:37
         /// Metodo que se usa para actualizar la sku especifica
         /// </summary>
-        /// <param name="cn"></param>
+        /// <param name="cn">Sin uso: la conexión es connectionString de Web.config</param>
         /// <param name="sku">Codigo de Sku</param>
         /// <param name="descriptionSku">Descripcion de la Sku</param>
         /// <param name="classificationSku">Clasificación de la Sku</param>
@@ -347,7 +348,7 @@ namespace SwiftExpressWS.SKU
 
             try
             {
-                SqlConnection conn = new SqlConnection(cn);
+                using SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand miCommand = new SqlCommand("SWIFT_SP_UPDATESKU", conn);
                 miCommand.CommandType = CommandType.StoredProcedure;
 
@@ -468,7 +469,7 @@ namespace SwiftExpressWS.SKU
         /// Metodo que se usa para eliminar una sku especifica
         /// </summary>
         /// <param name="sku">Código Sku a eliminar</param>
-        /// <param name="cn">Conexión</param>
+        /// <param name="cn">Sin uso: la conexión es connectionString de Web.config</param>
         /// <param name="pResult">Resultado de operación</param>
         /// <returns>Un mensaje si la operación se realizó exitosamente
         /// </returns>
@@ -479,7 +480,7 @@ namespace SwiftExpressWS.SKU
             if (pResult == null) throw new ArgumentNullException("pResult");
             try
             {
-                SqlConnection conn = new SqlConnection(cn);
+                using SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand miCommand = new SqlCommand("SWIFT_SP_DELETESKU", conn);
                 miCommand.CommandType = CommandType.StoredProcedure;
 
@@ -517,7 +518,7 @@ namespace SwiftExpressWS.SKU
         /// 2017/07/25 - 10:40
         /// Metodo que se usa para insertar un PackUnit Sku
         /// </summary>
-        /// <param name="cn">Conexión</param>
+        /// <param name="cn">Sin uso: la conexión es connectionString de Web.config</param>
         /// <param name="codePackUnit">Código de paquete</param>
         /// <param name="codeSku">Código de sku</param>
         /// <returns>Un mensaje si la operación se realizó exitosamente
@@ -529,7 +530,7 @@ namespace SwiftExpressWS.SKU
 
             try
             {
-                SqlConnection conn = new SqlConnection(cn);
+                using SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand miCommand = new SqlCommand("SWIFT_SP_INSERT_OR_UPDATE_SKU_SALE_PACK_UNIT", conn);
                 miCommand.CommandType = CommandType.StoredProcedure;
 
@@ -565,7 +566,7 @@ namespace SwiftExpressWS.SKU
         /// 2017/07/26 - 11:08 
         /// Metodo que se usa para eliminar pack unit de la BD
         /// </summary>
-        /// <param name="cn">conexión</param>
+        /// <param name="cn">Sin uso: la conexión es connectionString de Web.config</param>
         /// <param name="codePackUnit">Código del Paquete</param>
         /// <param name="codeSku">Código del Sku</param>
         /// <returns>un mensaje si su pack fue eliminado exitosamente
@@ -577,7 +578,7 @@ namespace SwiftExpressWS.SKU
 
             try
             {
-                SqlConnection conn = new SqlConnection(cn);
+                using SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand miCommand = new SqlCommand("SWIFT_SP_DELETE_SKU_SALE_PACK_UNIT", conn);
                 miCommand.CommandType = CommandType.StoredProcedure;
 
@@ -596,14 +597,13 @@ namespace SwiftExpressWS.SKU
                 miCommand.Parameters.Add(param2);
 
                 conn.Open();
-                miCommand.ExecuteNonQuery();
                 dataadapter.Fill(nData);
                 conn.Close();
                 return nData;
             }
             catch (Exception)
             {
-                return nData;
+                return null;
             }
         }
 
@@ -611,7 +611,7 @@ namespace SwiftExpressWS.SKU
         /// 2017/07/26 - 11:12
         /// Metodo que se usa para obtener la lista de units
         /// </summary>
-        /// <param name="cn">Conexión</param>
+        /// <param name="cn">Sin uso: la conexión es connectionString de Web.config</param>
         /// <param name="pResult">Resultado de la operación</param>
         /// <returns>Una lista de unidades
         /// </returns>
@@ -622,7 +622,7 @@ namespace SwiftExpressWS.SKU
 
             try
             {
-                SqlConnection conn = new SqlConnection(cn);
+                using SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 conn.Open();
 
                 SqlCommand miCommand = new SqlCommand("EXECUTE [SWIFT_SP_GET_SKU_SALE_PACK_UNIT] ", conn);
@@ -653,7 +653,7 @@ namespace SwiftExpressWS.SKU
 
             try
             {
-                SqlConnection conn = new SqlConnection(cn);
+                using SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand miCommand = new SqlCommand("SWIFT_SET_INVENTORY_BY_DISTRIBUTION_CENTER", conn);
                 miCommand.CommandType = CommandType.StoredProcedure;
 
@@ -677,7 +677,6 @@ namespace SwiftExpressWS.SKU
                 miCommand.Parameters.Add(param2);
 
                 conn.Open();
-                miCommand.ExecuteNonQuery();
                 dataadapter.Fill(nData);
                 conn.Close();
                 return nData;

@@ -3,6 +3,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
+using System.Configuration;
 using System.Web.Services;
 
 
@@ -21,7 +22,7 @@ namespace SwiftExpressWS.Seller
         /// 2017/07/24 - 08:19
         /// Metodo que se usa para obtener todas las sellers relacionadas a una Sku
         /// </summary>
-        /// <param name="cn">Conexión BD</param>
+        /// <param name="cn">Sin uso: la conexión es connectionString de Web.config</param>
         /// <param name="pResult">Resultado de la operación</param>
         /// <returns>Una lista de sellers relacionadas a una sku
         /// </returns>
@@ -33,7 +34,7 @@ namespace SwiftExpressWS.Seller
 
             try
             {
-                SqlConnection conn = new SqlConnection(cn);
+                using SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 conn.Open();
                 SqlCommand com = new SqlCommand("SELECT * FROM SWIFT_VIEW_SELLER_BY_SKU ORDER BY FREQUENT DESC", conn);
                 com.CommandType = CommandType.Text;
@@ -57,7 +58,7 @@ namespace SwiftExpressWS.Seller
         /// 2017/07/24 - 0840
         /// Metodo que se usa para obtener la lista de todos los sellers registrados
         /// </summary>
-        /// <param name="cn">Conexión a BD</param>
+        /// <param name="cn">Sin uso: la conexión es connectionString de Web.config</param>
         /// <param name="pResult">Resultado de la operación</param>
         /// <returns>Una lista total de sellers
         /// </returns>
@@ -68,7 +69,7 @@ namespace SwiftExpressWS.Seller
 
             try
             {
-                SqlConnection conn = new SqlConnection(cn);
+                using SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 conn.Open();
                 SqlCommand com = new SqlCommand("SELECT * FROM SWIFT_VIEW_ALL_SELLERS", conn);
                 com.CommandType = CommandType.Text;
@@ -92,7 +93,7 @@ namespace SwiftExpressWS.Seller
         /// 2017/07/24 - 11:30
         /// Metodo que se usa para extraer la relacion que hay entre una sku y su seller
         /// </summary>
-        /// <param name="cn">Conexión a la BD</param>
+        /// <param name="cn">Sin uso: la conexión es connectionString de Web.config</param>
         /// <param name="codeSeller">Código de la sku</param>
         /// <param name="pResult">Resultado de la operación</param>
         /// <returns>Un mensaje con el resultado de la operación
@@ -101,7 +102,7 @@ namespace SwiftExpressWS.Seller
         public DataSet GetSkuSellerBySku(string cn, string codeSeller, ref string pResult)
         {
             DataSet nData = new DataSet();
-            SqlConnection conn = new SqlConnection(cn);
+            using SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 conn.Open();
@@ -133,7 +134,7 @@ namespace SwiftExpressWS.Seller
         /// 2017/07/25 - 09:49
         /// Metodo que se usa para Insertar un nuevo registro Seller - Sku
         /// </summary>
-        /// <param name="cn">Conexión a la BD</param>
+        /// <param name="cn">Sin uso: la conexión es connectionString de Web.config</param>
         /// <param name="skuCode">Código de la Sku</param>
         /// <param name="sellerCode">Código del Seller</param>
         /// <param name="lastUpdateBy">Ultima Actualización por</param>
@@ -144,7 +145,7 @@ namespace SwiftExpressWS.Seller
         {
             try
             {
-                SqlConnection conn = new SqlConnection(cn);
+                using SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand miCommand = new SqlCommand("SWIFT_INSERT_SELLER_BY_SKU", conn);
                 miCommand.CommandType = CommandType.StoredProcedure;
 
@@ -184,7 +185,7 @@ namespace SwiftExpressWS.Seller
         /// 2017/07/24 - 0840
         /// Metodo que se usa para actulizar el contador de frecuencia de proveedor
         /// </summary>
-        /// <param name="cn">Callection</param>
+        /// <param name="cn">Sin uso: la conexión es connectionString de Web.config</param>
         /// <param name="codeRelation">Código de la relacion</param>
         /// <param name="frequent">Numerico del contador</param>
         /// <returns>Mensaje con el resultado de la opración
@@ -194,7 +195,7 @@ namespace SwiftExpressWS.Seller
         {
             try
             {
-                SqlConnection conn = new SqlConnection(cn);
+                using SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand miCommand = new SqlCommand("SWIFT_UPDATE_FREQUENT_SELLER_BY_SKU", conn);
                 miCommand.CommandType = CommandType.StoredProcedure;
 
@@ -229,7 +230,7 @@ namespace SwiftExpressWS.Seller
         /// 2017/07/24 - 0840
         /// Metodo que se usa para eliminar un registro de la DB de la relacion Seller - sku
         /// </summary>
-        /// <param name="cn">Conexión a la DB</param>
+        /// <param name="cn">Sin uso: la conexión es connectionString de Web.config</param>
         /// <param name="skuCode">Código de la Sku</param>
         /// <param name="sellerCode">Código del Seller</param>
         /// <returns>Mensaje con el resultado de las operaciones
@@ -239,7 +240,7 @@ namespace SwiftExpressWS.Seller
         {
             try
             {
-                SqlConnection conn = new SqlConnection(cn);
+                using SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand miCommand = new SqlCommand("SWIFT_DELETE_SELLER_BY_SKU", conn);
                 miCommand.CommandType = CommandType.StoredProcedure;
 

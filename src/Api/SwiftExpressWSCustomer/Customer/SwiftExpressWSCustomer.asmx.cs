@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Data;
 using System.Data.SqlClient;
+using System.Configuration;
 using System.Web.Services.Protocols;
 using System.Web.Services;
 using MobilityScm.Verticial.Excepciones;
@@ -24,7 +25,7 @@ namespace SwiftExpressWS.Customer
 
             try
             {
-                SqlConnection myConnection = new SqlConnection(cn);
+                using SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 myConnection.Open();
                 SqlCommand myCommand = new SqlCommand();
                 myCommand.CommandText = "SELECT * FROM SWIFT_VIEW_CUSTOMERS";
@@ -52,7 +53,7 @@ namespace SwiftExpressWS.Customer
 
             try
             {
-                using (SqlConnection conexion = new SqlConnection(cn))
+                using (SqlConnection conexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand comando = new SqlCommand("SWIFT_SP_GET_CUSTOMERS_TO_POLYGON", conexion);
                     comando.CommandType = CommandType.StoredProcedure;
@@ -92,7 +93,7 @@ namespace SwiftExpressWS.Customer
 
             try
             {
-                SqlConnection myConnection = new SqlConnection(cn);
+                using SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 myConnection.Open();
                 SqlCommand myCommand = new SqlCommand("SWIFT_SP_GET_FREQUENCY_BY_CUSTOMER", myConnection)
                 {
@@ -123,7 +124,7 @@ namespace SwiftExpressWS.Customer
         public DataSet GetCustomersByDate(string cn, DateTime dtBegin, ref string pResult)
         {
             DataSet ds = new DataSet();
-            SqlConnection myConnection = new SqlConnection(cn);
+            using SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 myConnection.Open();
@@ -156,7 +157,7 @@ namespace SwiftExpressWS.Customer
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(cn);
+                using SqlConnection conexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand comando = new SqlCommand("SWIFT_SP_INSERTCUSTOMER", conexion);
                 comando.CommandType = CommandType.StoredProcedure;
 
@@ -214,7 +215,7 @@ namespace SwiftExpressWS.Customer
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(cn);
+                using SqlConnection conexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand comando = new SqlCommand("SWIFT_UPDATE_FREQUENCY", conexion);
                 comando.CommandType = CommandType.StoredProcedure;
 
@@ -277,7 +278,7 @@ namespace SwiftExpressWS.Customer
             DataSet ds = new DataSet();
             try
             {
-                SqlConnection myConnection = new SqlConnection(cn);
+                using SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 myConnection.Open();
                 SqlCommand myCommand = new SqlCommand();
                 myCommand.Connection = myConnection;
@@ -303,7 +304,7 @@ namespace SwiftExpressWS.Customer
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(cn);
+                using SqlConnection conexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand comando = new SqlCommand("SWIFT_SP_UPDATECUSTOMER", conexion);
                 comando.CommandType = CommandType.StoredProcedure;
 
@@ -361,7 +362,7 @@ namespace SwiftExpressWS.Customer
             if (pResult == null) throw new ArgumentNullException("pResult");
             try
             {
-                SqlConnection conexion = new SqlConnection(cn);
+                using SqlConnection conexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand comando = new SqlCommand("SWIFT_SP_DELETECUSTOMER", conexion);
                 comando.CommandType = CommandType.StoredProcedure;
 
@@ -404,7 +405,7 @@ namespace SwiftExpressWS.Customer
 
             try
             {
-                SqlConnection myConnection = new SqlConnection(cn);
+                using SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 myConnection.Open();
                 SqlCommand myCommand = new SqlCommand();
                 myCommand.Connection = myConnection;

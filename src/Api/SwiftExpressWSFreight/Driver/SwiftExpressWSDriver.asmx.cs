@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Data;
 using System.Data.SqlClient;
+using System.Configuration;
 using System.Web.Services.Protocols;
 using System.Web.Services;
 using MobilityScm.Verticial.Excepciones;
@@ -24,7 +25,7 @@ namespace SwiftExpressWS.Driver
 
             try
             {
-                SqlConnection myConnection = new SqlConnection(cn);
+                using SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 myConnection.Open();
                 SqlCommand myCommand = new SqlCommand();
                 myCommand.CommandText = "SELECT * FROM SWIFT_VIEW_DRIVER";
@@ -51,7 +52,7 @@ namespace SwiftExpressWS.Driver
             DataSet ds = new DataSet();
             try
             {
-                SqlConnection myConnection = new SqlConnection(cn);
+                using SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 myConnection.Open();
                 SqlCommand myCommand = new SqlCommand();
                 myCommand.Connection = myConnection;
@@ -77,7 +78,7 @@ namespace SwiftExpressWS.Driver
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(cn);
+                using SqlConnection conexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand comando = new SqlCommand("SWIFT_SP_INSERTDRIVER", conexion);
                 comando.CommandType = CommandType.StoredProcedure;
 
@@ -134,7 +135,7 @@ namespace SwiftExpressWS.Driver
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(cn);
+                using SqlConnection conexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand comando = new SqlCommand("SWIFT_SP_UPDATEDRIVER", conexion);
                 comando.CommandType = CommandType.StoredProcedure;
 
@@ -191,7 +192,7 @@ namespace SwiftExpressWS.Driver
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(cn);
+                using SqlConnection conexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand comando = new SqlCommand("SWIFT_SP_DELETEDRIVER", conexion);
                 comando.CommandType = CommandType.StoredProcedure;
 

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Data;
 using System.Data.SqlClient;
+using System.Configuration;
 using System.Web.Services.Protocols;
 using System.Web.Services;
 using MobilityScm.Verticial.Excepciones;
@@ -26,7 +27,7 @@ namespace SwiftExpressWS.Freight
 
             try
             {
-                SqlConnection myConnection = new SqlConnection(cn);
+                using SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 myConnection.Open();
                 SqlCommand myCommand = new SqlCommand();
                 myCommand.CommandText = "SELECT * FROM SWIFT_VIEW_GET_FREIGTH_PICKING";
@@ -52,7 +53,7 @@ namespace SwiftExpressWS.Freight
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(cn);
+                using SqlConnection conexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand comando = new SqlCommand("SWIFT_SP_UPDATE_PICKING_DETAIL_FF", conexion);
                 comando.CommandType = CommandType.StoredProcedure;
                 var parametroPickingDetail = comando.CreateParameter();
@@ -87,7 +88,7 @@ namespace SwiftExpressWS.Freight
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(cn);
+                using SqlConnection conexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand comando = new SqlCommand("SWIFT_UPDATE_PICKING_HEADER_FF_STATUS", conexion);
                 comando.CommandType = CommandType.StoredProcedure;
 
@@ -118,7 +119,7 @@ namespace SwiftExpressWS.Freight
             {
                 DataSet ds = new DataSet();
 
-                SqlConnection conexion = new SqlConnection(cn);
+                using SqlConnection conexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand comando = new SqlCommand("SWIFT_SP_INSERT_PICKING_HEADER_FF", conexion);
                 comando.CommandType = CommandType.StoredProcedure;
 
@@ -166,7 +167,7 @@ namespace SwiftExpressWS.Freight
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(cn);
+                using SqlConnection conexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand comando = new SqlCommand("SWIFT_SP_INSERT_PICKING_DETAIL_FF", conexion);
                 comando.CommandType = CommandType.StoredProcedure;
 

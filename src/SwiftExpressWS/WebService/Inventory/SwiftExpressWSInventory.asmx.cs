@@ -4,6 +4,7 @@ using System.Data;
 using System.Web;
 using System.Web.Services;
 using System.Data.SqlClient;
+using System.Configuration;
 using System.Data.Common;
 using MobilityScm.Verticial.Excepciones;
 
@@ -18,7 +19,7 @@ namespace SwiftExpressWS.Inventory
         public DataSet GetLocationInventory(string cn, DateTime dtBegin, DateTime dtEnd, ref string pResult)
         {
             DataSet myDataSet = new DataSet();
-            SqlConnection myConnection = new SqlConnection(cn);
+            using SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
             try
             {
@@ -68,7 +69,7 @@ namespace SwiftExpressWS.Inventory
         public DataSet GetInventory(string cn, ref string pResult)
         {
             DataSet myDataSet = new DataSet();
-            SqlConnection myConnection = new SqlConnection(cn);
+            using SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
             try
             {
@@ -105,7 +106,7 @@ namespace SwiftExpressWS.Inventory
         public DataSet GetProviderInventory(string cn, ref string pResult)
         {
             DataSet myDataSet = new DataSet();
-            SqlConnection myConnection = new SqlConnection(cn);
+            using SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
             try
             {
@@ -142,7 +143,7 @@ namespace SwiftExpressWS.Inventory
         public DataSet GetConsolidatedInventory(string cn, ref string pResult)
         {
             DataSet myDataSet = new DataSet();
-            SqlConnection myConnection = new SqlConnection(cn);
+            using SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
             try
             {
@@ -179,7 +180,7 @@ namespace SwiftExpressWS.Inventory
         public DataSet GetValorizationInventory(string cn, ref string pResult)
         {
             DataSet myDataSet = new DataSet();
-            SqlConnection myConnection = new SqlConnection(cn);
+            using SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
             try
             {
@@ -216,7 +217,7 @@ namespace SwiftExpressWS.Inventory
         public DataSet GetStatusInventory(string cn, ref string pResult)
         {
             DataSet myDataSet = new DataSet();
-            SqlConnection myConnection = new SqlConnection(cn);
+            using SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
             try
             {
@@ -253,7 +254,7 @@ namespace SwiftExpressWS.Inventory
         public DataSet GetStatusInventoryForPicking(string cn, ref string pResult)
         {
             DataSet myDataSet = new DataSet();
-            SqlConnection myConnection = new SqlConnection(cn);
+            using SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
             try
             {
@@ -289,7 +290,7 @@ namespace SwiftExpressWS.Inventory
         public DataSet GetHistSku(string cn, string sku, DateTime dtBegin, DateTime dtEnd, ref string pResult)
         {
             DataSet myDataSet = new DataSet();
-            SqlConnection myConnection = new SqlConnection(cn);
+            using SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
             try
             {
@@ -343,7 +344,7 @@ namespace SwiftExpressWS.Inventory
         [WebMethod]
         public DataSet GetInventoryMovement(string cn, DateTime startDate, DateTime endDate, ref string pResult)
         {
-            SqlConnection myConnection = new SqlConnection(cn);
+            using SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             DataSet myDataSet = new DataSet();
 
             try
@@ -386,7 +387,7 @@ namespace SwiftExpressWS.Inventory
         public DataSet GetInventoryPicking(string cn, ref string pResult)
         {
             DataSet myDataSet = new DataSet();
-            SqlConnection myConnection = new SqlConnection(cn);
+            using SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
             try
             {
@@ -423,7 +424,7 @@ namespace SwiftExpressWS.Inventory
         public DataSet GetStockForPicking(string codigoBodega, string cn, ref string pResult) 
         {
             DataSet myDataSet = new DataSet();
-            SqlConnection myConnection = new SqlConnection(cn);
+            using SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
             try
             {

@@ -2,6 +2,7 @@ using System;
 using System.Web;
 using System.Web.Services;
 using System.Data.SqlClient;
+using System.Configuration;
 using System.Data;
 using System.Data.Common;
 using MobilityScm.Verticial.Excepciones;
@@ -19,7 +20,7 @@ namespace SwiftExpressWS.Income
         [WebMethod]
         public string InsertTxnDocSap(string cs, string docEntry, string erpDoc, string codeSku, string qty, string lineNum, ref string pResult) {
             try {
-                SqlConnection cn = new SqlConnection(cs);
+                using SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_SP_INSERT_TXN_X_DOC_ERP", cn);
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter pDocEntry = cmd.CreateParameter();
@@ -39,6 +40,7 @@ namespace SwiftExpressWS.Income
                 pLineNum.ParameterName = "@LINE_NUM";
                 pLineNum.Value = lineNum;
                 pResultado.ParameterName = "@pResult";
+                pResultado.Size = 250;
                 pResultado.Direction = ParameterDirection.Output;
                 pResultado.Value = "";
                 cmd.Parameters.Add(pDocEntry);
@@ -66,7 +68,7 @@ namespace SwiftExpressWS.Income
         public string GetNextSequence(string cn, string sequenceName, ref string pResult, ref string pError) {
             try
             {
-                SqlConnection con = new SqlConnection(cn);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_SP_GET_NEXT_SEQUENCE", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter pSequenceName = cmd.CreateParameter();
@@ -97,7 +99,7 @@ namespace SwiftExpressWS.Income
             DataSet recival = new DataSet();
             try
             {
-                SqlConnection con = new SqlConnection(cn);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_SP_GET_SAP_RECEPTION", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter pErpDoc = cmd.CreateParameter();
@@ -122,7 +124,7 @@ namespace SwiftExpressWS.Income
         public string DeleteDetail(int receptionHeader, string cs) {
             try
             {
-                SqlConnection con = new SqlConnection(cs);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_DELETE_DETAIL", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter pReceptionHeader = cmd.CreateParameter();
@@ -149,7 +151,7 @@ namespace SwiftExpressWS.Income
         {
             try
             {
-                SqlConnection con = new SqlConnection(cs);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_DELETE_TEMP", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter pReceptionHeader = cmd.CreateParameter();
@@ -176,7 +178,7 @@ namespace SwiftExpressWS.Income
         public string GetUltimateValueAndUpdate(int receptionHeader, string cs) {
             try
             {
-                SqlConnection con = new SqlConnection(cs);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_GET_ULTIMATE_VALUE_IN_HEADER", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter pReceptionHeader = cmd.CreateParameter();
@@ -203,7 +205,7 @@ namespace SwiftExpressWS.Income
         public string InsertInReceptionDetail(int receptionHeader, string cs) {
             try
             {
-                SqlConnection con = new SqlConnection(cs);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_INSERT_IN_RECEPTION_DETAIL", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter pReceptionHeader = cmd.CreateParameter();
@@ -230,7 +232,7 @@ namespace SwiftExpressWS.Income
         public string InsertInReceptionHeader(int receptionHeader, string comments, string cs) {
             try
             {
-                SqlConnection con = new SqlConnection(cs);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_INSERT_IN_RECEPTION_HEADER", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter pReceptionHeader = cmd.CreateParameter();
@@ -262,7 +264,7 @@ namespace SwiftExpressWS.Income
             DataSet recival = new DataSet();
             try
             {
-                SqlConnection con = new SqlConnection(cs);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_GET_INCOME_DETAIL_FOR_INCOME_HEADER", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter pIncomeHeaderC = cmd.CreateParameter();
@@ -289,7 +291,7 @@ namespace SwiftExpressWS.Income
             string cs) {
             try
             {
-                SqlConnection con = new SqlConnection(cs);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_UPDATE_DETAIL", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter pReceptionDetailTemp = cmd.CreateParameter();
@@ -331,7 +333,7 @@ namespace SwiftExpressWS.Income
         {
             try
             {
-                SqlConnection con = new SqlConnection(cs);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_SP_INSERT_TEMP_HEADER_RECEPTION", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter pClassificationIncome = cmd.CreateParameter();
@@ -392,7 +394,7 @@ namespace SwiftExpressWS.Income
         {
             try
             {
-                SqlConnection con = new SqlConnection(cs);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_SP_UPDATE_TEMP_RECEPTION_HEADER", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter pReceptionHeader = cmd.CreateParameter();
@@ -453,7 +455,7 @@ namespace SwiftExpressWS.Income
         [WebMethod]
         public DataSet GetNumberHeader(string cs) {
             DataSet dset = new DataSet();
-            SqlConnection con = new SqlConnection(cs);
+            using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 con.Open();
@@ -477,7 +479,7 @@ namespace SwiftExpressWS.Income
         {
             try
             {
-                SqlConnection con = new SqlConnection(cs);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_UPDATE_INCOME", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter pObservation = cmd.CreateParameter();
@@ -513,7 +515,7 @@ namespace SwiftExpressWS.Income
             DataSet recival = new DataSet();
             try
             {
-                SqlConnection con = new SqlConnection(cs);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_GET_INCOME_PANEL_RECEPTION", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter pIncomeHeader = cmd.CreateParameter();
@@ -540,7 +542,7 @@ namespace SwiftExpressWS.Income
         public DataSet GetAllIncome(string cs, DateTime dtBegin, DateTime dtEnd, ref string pResult)
         {
             DataSet dset = new DataSet();
-                SqlConnection con = new SqlConnection(cs);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 try
                 {
                     con.Open();
@@ -570,7 +572,7 @@ namespace SwiftExpressWS.Income
         [WebMethod]
         public DataSet GetProviders(string cs, ref string pResult) {
             DataSet providers = new DataSet();
-            SqlConnection con = new SqlConnection(cs);
+            using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 con.Open();
@@ -591,7 +593,7 @@ namespace SwiftExpressWS.Income
         [WebMethod]
         public DataSet GetOperator(string cs, ref string pResult) {
             DataSet operators = new DataSet();
-            SqlConnection con = new SqlConnection(cs);
+            using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 con.Open();
@@ -613,7 +615,7 @@ namespace SwiftExpressWS.Income
         public DataSet GetSku(string cs, ref string pResult)
         {
             DataSet skus = new DataSet();
-            SqlConnection con = new SqlConnection(cs);
+            using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 con.Open();
@@ -638,7 +640,7 @@ namespace SwiftExpressWS.Income
         {
             try
             {
-                SqlConnection con = new SqlConnection(cs);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_SP_INSERT_HEADER_INCOME", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter pClassificationIncome = cmd.CreateParameter();
@@ -688,7 +690,7 @@ namespace SwiftExpressWS.Income
             DataSet setValues = new DataSet();
             try
             {
-                SqlConnection cn = new SqlConnection(cs);
+                using SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_SP_OBTAIN_SKU_DESCRIPTION", cn);
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter pCodeSku = cmd.CreateParameter();
@@ -715,7 +717,7 @@ namespace SwiftExpressWS.Income
            string descriptionSku) {
             try
             {
-                SqlConnection con = new SqlConnection(cs);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_SP_INSERT_DETAIL_INCOME", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlParameter pIncomeHeader = cmd.CreateParameter();
@@ -755,7 +757,7 @@ namespace SwiftExpressWS.Income
         public DataSet GetProvidersByIncome(string filtro, string cs, ref string pResult)
         {
             DataSet providers = new DataSet();
-            SqlConnection con = new SqlConnection(cs);
+            using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 con.Open();
@@ -783,7 +785,7 @@ namespace SwiftExpressWS.Income
             var dtPendRec = new DataTable("GetDocErpIncome");
             try
             {
-                using (var conexion = new SqlConnection(pCn))
+                using (var conexion = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     var cmd = new SqlCommand("SWIFT_SP_GET_ERP_DOCS_FOR_INCOME", conexion) { CommandType = CommandType.StoredProcedure };
 
@@ -810,7 +812,7 @@ namespace SwiftExpressWS.Income
             DataSet recival = new DataSet();
             try
             {
-                SqlConnection con = new SqlConnection(cn);
+                using SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand cmd = new SqlCommand("SWIFT_SP_GET_SAP_RECEPTION_ITR", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 cmd.Parameters.Add("@pERP_DOC", SqlDbType.VarChar).Value = erpDoc;

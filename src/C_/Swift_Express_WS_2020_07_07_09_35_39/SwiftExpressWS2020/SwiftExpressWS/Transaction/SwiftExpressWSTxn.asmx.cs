@@ -3,6 +3,7 @@ using System.Web;
 using System.Web.Services;
 using System.Data;
 using System.Data.SqlClient;
+using System.Configuration;
 using MobilityScm.Verticial.Excepciones;
 
 namespace SwiftExpressWS.Transaction
@@ -16,7 +17,7 @@ namespace SwiftExpressWS.Transaction
         public DataSet GetErpSendStatus(string cn, DateTime dbegin, DateTime dend, ref string pResult)
         {
             DataSet ds = new DataSet();
-            SqlConnection cnx = new SqlConnection(cn);
+            using SqlConnection cnx = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
             try {
                 cnx.Open();

@@ -20,7 +20,7 @@ namespace SwiftExpressWS.Users
             string result = "";
             try
             {
-                SqlConnection sqlcn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
+                using SqlConnection sqlcn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand sqlcmd = new SqlCommand("[dbo].[SWIFT_SP_INSERT_USER]", sqlcn);
                 sqlcmd.CommandType = CommandType.StoredProcedure;
 
@@ -104,7 +104,7 @@ namespace SwiftExpressWS.Users
             string retorno;
             try
             {
-                SqlConnection cnlocal = new SqlConnection(cn);
+                using SqlConnection cnlocal = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand comlocal = new SqlCommand("[INSERT_SP_USER]", cnlocal);
                 comlocal.CommandType = CommandType.StoredProcedure;
                 SqlParameter param1 = comlocal.CreateParameter();
@@ -184,7 +184,7 @@ namespace SwiftExpressWS.Users
         {
             try
             {
-                SqlConnection sqlcn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
+                using SqlConnection sqlcn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand sqlcmd = new SqlCommand("SWIFT_SP_UPDATE_USER", sqlcn);
                 sqlcmd.CommandType = CommandType.StoredProcedure;
 
@@ -200,6 +200,7 @@ namespace SwiftExpressWS.Users
                 SqlParameter param10 = sqlcmd.CreateParameter();
                 SqlParameter param11 = sqlcmd.CreateParameter();
                 SqlParameter param12 = sqlcmd.CreateParameter();
+                SqlParameter param13 = sqlcmd.CreateParameter();
                 param1.ParameterName = "@NAME";
                 param1.Value = name;
                 param2.ParameterName = "@LOGIN";
@@ -224,6 +225,8 @@ namespace SwiftExpressWS.Users
                 param11.Value = presaleWarehouse;
                 param12.ParameterName = "@USE_PACK_UNIT";
                 param12.Value = usePackUnit;
+                param13.ParameterName = "@ZONE_ID";
+                param13.Value = zoneId;
 
                 sqlcmd.Parameters.Add(param1);
                 sqlcmd.Parameters.Add(param2);
@@ -237,6 +240,7 @@ namespace SwiftExpressWS.Users
                 sqlcmd.Parameters.Add(param10);
                 sqlcmd.Parameters.Add(param11);
                 sqlcmd.Parameters.Add(param12);
+                sqlcmd.Parameters.Add(param13);
                 sqlcn.Open();
                 sqlcmd.ExecuteNonQuery();
                 sqlcn.Close();
@@ -257,7 +261,7 @@ namespace SwiftExpressWS.Users
         {
             try
             {
-                SqlConnection sqlcn = new SqlConnection(cs);
+                using SqlConnection sqlcn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand sqlcmd = new SqlCommand("SWIFT_SP_UPDATE_USER_LOCAL", sqlcn);
                 sqlcmd.CommandType = CommandType.StoredProcedure;
 
@@ -335,7 +339,7 @@ namespace SwiftExpressWS.Users
         {
             try
             {
-                SqlConnection cnlocal = new SqlConnection(cn);
+                using SqlConnection cnlocal = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand comlocal = new SqlCommand("SWIFT_SP_DELETE_ROUTE_USER", cnlocal);
                 comlocal.CommandType = CommandType.StoredProcedure;
                 SqlParameter param1 = comlocal.CreateParameter();
@@ -361,7 +365,7 @@ namespace SwiftExpressWS.Users
         public DataSet GetSellers(string cn, ref string pResult)
         {
             DataSet ds = new DataSet();
-            SqlConnection cnlocal = new SqlConnection(cn);
+            using SqlConnection cnlocal = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 cnlocal.Open();
@@ -384,7 +388,7 @@ namespace SwiftExpressWS.Users
         public DataSet GetPresaleSellers(string cn, ref string pResult)
         {
             DataSet ds = new DataSet();
-            SqlConnection cnlocal = new SqlConnection(cn);
+            using SqlConnection cnlocal = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 cnlocal.Open();
@@ -407,7 +411,7 @@ namespace SwiftExpressWS.Users
         public DataSet GetUsers(string cs, ref string pResult)
         {
             DataSet ds = new DataSet();
-            SqlConnection cnlocal = new SqlConnection(cs);
+            using SqlConnection cnlocal = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
             try
             {
                 cnlocal.Open();
@@ -432,7 +436,7 @@ namespace SwiftExpressWS.Users
             try
             {
                 DataSet dsUsers = new DataSet();
-                SqlConnection sqlCnx = new SqlConnection(cs);
+                using SqlConnection sqlCnx = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand sqlCmd = new SqlCommand("SWIFT_SP_GET_SELLER_USERS", sqlCnx);
                 sqlCmd.CommandType = CommandType.StoredProcedure;
                 sqlCnx.Open();
@@ -455,7 +459,7 @@ namespace SwiftExpressWS.Users
             try
             {
                 DataSet dsUsers = new DataSet();
-                SqlConnection sqlCnx = new SqlConnection(cs);
+                using SqlConnection sqlCnx = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 SqlCommand sqlCmd = new SqlCommand("SWIFT_SP_GET_ZONE", sqlCnx);
                 sqlCmd.CommandType = CommandType.StoredProcedure;
                 sqlCnx.Open();

@@ -2,6 +2,7 @@ using System;
 using System.Web;
 using System.Web.Services;
 using System.Data.SqlClient;
+using System.Configuration;
 using System.Data;
 using MobilityScm.Verticial.Excepciones;
 using System.Data.Common;
@@ -19,7 +20,7 @@ namespace SwiftExpressWS.PriceList
         {
             try
             {
-                using (SqlConnection cnn = new SqlConnection(pCn))
+                using (SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
 
 
@@ -53,7 +54,7 @@ namespace SwiftExpressWS.PriceList
         {
             try
             {
-                using (SqlConnection cnn = new SqlConnection(pCn))
+                using (SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
 
 
@@ -87,7 +88,7 @@ namespace SwiftExpressWS.PriceList
         {
             try
             {
-                using (SqlConnection cnn = new SqlConnection(pCn))
+                using (SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
 
 
@@ -120,7 +121,7 @@ namespace SwiftExpressWS.PriceList
 
             try
             {
-                using (SqlConnection cnn = new SqlConnection(pCn))
+                using (SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand comm = new SqlCommand("SELECT * FROM SWIFT_VIEW_PRICE_LIST", cnn);
                     comm.CommandType = CommandType.Text;
@@ -151,7 +152,7 @@ namespace SwiftExpressWS.PriceList
         {
             try
             {
-                using (SqlConnection cnn = new SqlConnection(pCn))
+                using (SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
 
 
@@ -184,7 +185,7 @@ namespace SwiftExpressWS.PriceList
         {
             try
             {
-                using (SqlConnection cnn = new SqlConnection(pCn))
+                using (SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
 
 
@@ -215,7 +216,7 @@ namespace SwiftExpressWS.PriceList
         {
             try
             {
-                using (SqlConnection cnn = new SqlConnection(pCn))
+                using (SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
 
 
@@ -248,7 +249,7 @@ namespace SwiftExpressWS.PriceList
 
             try
             {
-                using (SqlConnection cnn = new SqlConnection(pCn))
+                using (SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand comm = new SqlCommand("SWIFT_SP_GET_PRICE_LIST_CUSTOMER_AVAILABLE", cnn);
                     comm.CommandType = CommandType.StoredProcedure;
@@ -280,7 +281,7 @@ namespace SwiftExpressWS.PriceList
 
             try
             {
-                using (SqlConnection cnn = new SqlConnection(pCn))
+                using (SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand comm = new SqlCommand("SWIFT_SP_GET_PRICE_LIST_CUSTOMER_ASSIGNED", cnn);
                     comm.CommandType = CommandType.StoredProcedure;
@@ -311,7 +312,7 @@ namespace SwiftExpressWS.PriceList
         {
             try
             {
-                using (SqlConnection cnn = new SqlConnection(pCn))
+                using (SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
 
 
@@ -344,7 +345,7 @@ namespace SwiftExpressWS.PriceList
         {
             try
             {
-                using (SqlConnection cnn = new SqlConnection(pCn))
+                using (SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
 
 
@@ -376,7 +377,7 @@ namespace SwiftExpressWS.PriceList
         {
             try
             {
-                using (SqlConnection cnn = new SqlConnection(pCn))
+                using (SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
 
 
@@ -409,7 +410,7 @@ namespace SwiftExpressWS.PriceList
 
             try
             {
-                using (SqlConnection cnn = new SqlConnection(pCn))
+                using (SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand comm = new SqlCommand("SWIFT_SP_GET_PRICE_LIST_SKU_AVAILABLE", cnn);
                     comm.CommandType = CommandType.StoredProcedure;
@@ -441,7 +442,7 @@ namespace SwiftExpressWS.PriceList
 
             try
             {
-                using (SqlConnection cnn = new SqlConnection(pCn))
+                using (SqlConnection cnn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()))
                 {
                     SqlCommand comm = new SqlCommand("SWIFT_SP_GET_PRICE_LIST_SKU_ASSIGNED", cnn);
                     comm.CommandType = CommandType.StoredProcedure;
