@@ -38,6 +38,7 @@ namespace SwiftExpress.Tests
             var list = Soap.Call("SwiftExpressWSVehicle", "GetVehicle", ("cn", nowhere), ("pResult", ""));
             Assert.Contains(list.Rows, r => r["CODE_VEHICLE"] == code);
             Assert.Equal("OK", Soap.Call("SwiftExpressWSVehicle", "DeleteVehicle", ("cn", nowhere), ("vehicle", code), ("pResult", "")).Result);
+            Assert.Equal("", Soap.Call("SwiftExpressWSWarehouse", "Get3plWarehouses", ("cn", nowhere), ("pResult", "")).Out("pResult"));
         }
     }
 }

@@ -399,7 +399,7 @@ namespace SwiftExpressWS
             try
             {
 
-                System.Data.SqlClient.SqlConnection cnx = new System.Data.SqlClient.SqlConnection(cn);
+                using System.Data.SqlClient.SqlConnection cnx = new System.Data.SqlClient.SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
                 System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand("SWIFT_SP_GET_3PL_WAREHOUSE", cnx);
                 sqlCommand.CommandType = System.Data.CommandType.StoredProcedure;
 
