@@ -69,7 +69,8 @@ namespace SwiftExpress.Tests
                 ("correlative", int.Parse(row["CORRELATIVE"])), ("image", ""), ("userType", "PRE"), ("relatedSeller", seller),
                 ("defaultWarehouse", ""), ("presaleWarehouse", ""), ("userRole", 1), ("sellerRoute", "R2"), ("cs", Soap.Cn),
                 ("usePackUnit", 1), ("zoneId", zoneId)).Result);
-            Assert.Equal(("Local C", zone), (UserRow(local)["NAME_USER"], UserRow(local)["CODE_ZONE"]));
+            row = UserRow(local);
+            Assert.Equal(("Local C", zone), (row["NAME_USER"], row["CODE_ZONE"]));
 
             var sellers = Soap.Call(Users, "GetSellers", ("cn", Soap.Cn), ("pResult", "")).Rows;
             Assert.Equal("R2", sellers.Single(r => r["SELLER_CODE"] == seller)["SELLER_ROUTE"]);
