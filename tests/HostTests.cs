@@ -1,5 +1,4 @@
 using System.IO;
-using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -12,8 +11,7 @@ namespace SwiftExpress.Tests
         public void EveryServiceDescribesItsWebMethods()
         {
             string src = Path.Combine(Directory.GetCurrentDirectory(), "../../../../src");
-            var files = Directory.GetFiles(src, "*.*", SearchOption.AllDirectories)
-                .Where(f => f.EndsWith(".cs", System.StringComparison.OrdinalIgnoreCase)).ToList();
+            var files = Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories);
             var http = new HttpClient();
             int services = 0;
             foreach (var file in files)
