@@ -394,16 +394,16 @@ namespace SwiftExpressWS
         [WebMethod]
         public DataSet Get3plWarehouses(String cn, ref String pResult, String codeWarehouse = null){
 
-            System.Data.DataSet dataSet = new System.Data.DataSet();
+            DataSet dataSet = new DataSet();
 
             try
             {
 
-                using System.Data.SqlClient.SqlConnection cnx = new System.Data.SqlClient.SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
-                System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand("SWIFT_SP_GET_3PL_WAREHOUSE", cnx);
-                sqlCommand.CommandType = System.Data.CommandType.StoredProcedure;
+                using SqlConnection cnx = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
+                SqlCommand sqlCommand = new SqlCommand("SWIFT_SP_GET_3PL_WAREHOUSE", cnx);
+                sqlCommand.CommandType = CommandType.StoredProcedure;
 
-                System.Data.SqlClient.SqlParameter prmWarehouse = sqlCommand.CreateParameter();
+                SqlParameter prmWarehouse = sqlCommand.CreateParameter();
 
                 prmWarehouse.ParameterName = "@CODE_WAREHOUSE";
 
@@ -413,7 +413,7 @@ namespace SwiftExpressWS
 
                 cnx.Open();
 
-                System.Data.SqlClient.SqlDataAdapter dataAdapter1 = new System.Data.SqlClient.SqlDataAdapter(sqlCommand);
+                SqlDataAdapter dataAdapter1 = new SqlDataAdapter(sqlCommand);
 
                 sqlCommand.ExecuteNonQuery();
 

@@ -19,7 +19,7 @@ namespace SwiftExpressWS.Classification
             var lDt = new DataSet();
             try
             {
-                using var conn = (new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString()));
+                using var conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
                 var cmdd = new SqlCommand("SWIFT_GET_CLASSIFICATION", conn) { CommandType = CommandType.StoredProcedure };
 

@@ -761,9 +761,6 @@ namespace SwiftExpressWS.Income
             try
             {
                 con.Open();
-                SqlCommand comand = new SqlCommand();
-                comand.Connection = con;
-                comand.Parameters.Add("@FITLER", System.Data.SqlDbType.NChar).Value = filtro;
                 SqlCommand cmd = new SqlCommand("SELECT * FROM SWIFT_VIEW_ALL_PROVIDERS WHERE CODE_PROVIDER LIKE '%' + @FITLER + '%' "
                     + "OR NAME_PROVIDER LIKE '%' + @FITLER + '%'", con) { CommandType = CommandType.Text };
                 cmd.Parameters.Add("@FITLER", System.Data.SqlDbType.NChar).Value = filtro ?? string.Empty;

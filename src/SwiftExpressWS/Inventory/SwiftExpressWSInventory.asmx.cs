@@ -59,8 +59,7 @@ namespace SwiftExpressWS.Inventory
             }
             catch (DbException ex)
             {
-                string strMsjExc = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
-                pResult = strMsjExc;
+                pResult = ExceptionClassifier.HumanReadMessage(ex);
                 return null;
             }
         }
@@ -96,8 +95,7 @@ namespace SwiftExpressWS.Inventory
             }
             catch (DbException ex)
             {
-                string strMsjExc = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
-                pResult = strMsjExc;
+                pResult = ExceptionClassifier.HumanReadMessage(ex);
                 return null;
             }
         }
@@ -133,8 +131,7 @@ namespace SwiftExpressWS.Inventory
             }
             catch (DbException ex)
             {
-                string strMsjExc = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
-                pResult = strMsjExc;
+                pResult = ExceptionClassifier.HumanReadMessage(ex);
                 return null;
             }
         }
@@ -170,8 +167,7 @@ namespace SwiftExpressWS.Inventory
             }
             catch (DbException ex)
             {
-                string strMsjExc = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
-                pResult = strMsjExc;
+                pResult = ExceptionClassifier.HumanReadMessage(ex);
                 return null;
             }
         }
@@ -207,8 +203,7 @@ namespace SwiftExpressWS.Inventory
             }
             catch (DbException ex)
             {
-                string strMsjExc = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
-                pResult = strMsjExc;
+                pResult = ExceptionClassifier.HumanReadMessage(ex);
                 return null;
             }
         }
@@ -244,8 +239,7 @@ namespace SwiftExpressWS.Inventory
             }
             catch (DbException ex)
             {
-                string strMsjExc = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
-                pResult = strMsjExc;
+                pResult = ExceptionClassifier.HumanReadMessage(ex);
                 return null;
             }
         }
@@ -281,8 +275,7 @@ namespace SwiftExpressWS.Inventory
             }
             catch (DbException ex)
             {
-                string strMsjExc = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
-                pResult = strMsjExc;
+                pResult = ExceptionClassifier.HumanReadMessage(ex);
                 return null;
             }
         }
@@ -335,8 +328,7 @@ namespace SwiftExpressWS.Inventory
             }
             catch (DbException ex)
             {
-                string strMsjExc = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
-                pResult = strMsjExc;
+                pResult = ExceptionClassifier.HumanReadMessage(ex);
                 return null;
             }
         }
@@ -377,8 +369,7 @@ namespace SwiftExpressWS.Inventory
             }
             catch (DbException ex)
             {
-                string strMsjExc = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
-                pResult = strMsjExc;
+                pResult = ExceptionClassifier.HumanReadMessage(ex);
                 return null;
             }
         }
@@ -414,8 +405,7 @@ namespace SwiftExpressWS.Inventory
             }
             catch (DbException ex)
             {
-                string strMsjExc = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
-                pResult = strMsjExc;
+                pResult = ExceptionClassifier.HumanReadMessage(ex);
                 return null;
             }
         }
@@ -453,8 +443,7 @@ namespace SwiftExpressWS.Inventory
             }
             catch (DbException ex)
             {
-                string strMsjExc = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(ex);
-                pResult = strMsjExc;
+                pResult = ExceptionClassifier.HumanReadMessage(ex);
                 return null;
             }
         }

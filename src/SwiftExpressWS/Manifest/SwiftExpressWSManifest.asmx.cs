@@ -309,7 +309,7 @@ namespace SwiftExpressWS.Manifest
             }
             catch (DbException ex)
             {
-                pResult = ExceptionClassifier.HumanReadMessage(ex); ;
+                pResult = ExceptionClassifier.HumanReadMessage(ex);
                 return null;
             }       
 
@@ -337,7 +337,7 @@ namespace SwiftExpressWS.Manifest
             }
             catch (DbException ex)
             {
-                pResult = ExceptionClassifier.HumanReadMessage(ex); ;
+                pResult = ExceptionClassifier.HumanReadMessage(ex);
                 return null;
             }
             return ds;
@@ -366,7 +366,7 @@ namespace SwiftExpressWS.Manifest
             }
             catch (DbException ex)
             {
-                pResult = ExceptionClassifier.HumanReadMessage(ex); ;
+                pResult = ExceptionClassifier.HumanReadMessage(ex);
                 return null;
             }
         }

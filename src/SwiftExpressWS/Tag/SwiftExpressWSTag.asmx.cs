@@ -5,7 +5,7 @@ using System.Web;
 using System.Web.Services;
 using System.Data.SqlClient;
 using System.Configuration;
-using MobilityScm.Utilerias;
+using MobilityScm.Verticial.Excepciones;
 
 namespace SwiftExpressWS.Tag
 {
@@ -43,7 +43,7 @@ namespace SwiftExpressWS.Tag
             }
             catch (System.Data.Common.DbException err)
             {
-                pResult = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(err);
+                pResult = ExceptionClassifier.HumanReadMessage(err);
                 return null;
             }
         }
@@ -72,7 +72,7 @@ namespace SwiftExpressWS.Tag
             }
             catch (System.Data.Common.DbException err)
             {
-                pResult = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(err);
+                pResult = ExceptionClassifier.HumanReadMessage(err);
                 return null;
             }
         }
@@ -158,7 +158,7 @@ namespace SwiftExpressWS.Tag
             }
             catch (System.Data.Common.DbException err)
             {
-                return MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(err);
+                return ExceptionClassifier.HumanReadMessage(err);
             }
             catch (Exception err)
             {
@@ -236,7 +236,7 @@ namespace SwiftExpressWS.Tag
             }
             catch (System.Data.Common.DbException err)
             {
-                return MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(err);
+                return ExceptionClassifier.HumanReadMessage(err);
             }
             catch (Exception err)
             {
@@ -282,7 +282,7 @@ namespace SwiftExpressWS.Tag
             }
             catch (System.Data.Common.DbException err)
             {
-                return MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(err);
+                return ExceptionClassifier.HumanReadMessage(err);
             }
 
         }
@@ -319,7 +319,7 @@ namespace SwiftExpressWS.Tag
             }
             catch (System.Data.Common.DbException err)
             {
-                pResult = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(err);
+                pResult = ExceptionClassifier.HumanReadMessage(err);
                 return null;
             }
 
@@ -361,7 +361,7 @@ namespace SwiftExpressWS.Tag
             }
             catch (System.Data.Common.DbException err)
             {
-                pResult = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(err);
+                pResult = ExceptionClassifier.HumanReadMessage(err);
 
                 return null;
             }
@@ -398,7 +398,7 @@ namespace SwiftExpressWS.Tag
             }
             catch (System.Data.Common.DbException err)
             {
-                pResult = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(err);
+                pResult = ExceptionClassifier.HumanReadMessage(err);
 
                 return null;
             }
@@ -434,7 +434,7 @@ namespace SwiftExpressWS.Tag
             }
             catch (System.Data.Common.DbException err)
             {
-                pResult = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(err);
+                pResult = ExceptionClassifier.HumanReadMessage(err);
 
                 return null;
             }
@@ -473,7 +473,7 @@ namespace SwiftExpressWS.Tag
             }
             catch (System.Data.Common.DbException err)
             {
-                return MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(err);
+                return ExceptionClassifier.HumanReadMessage(err);
             }
 
 
@@ -516,7 +516,7 @@ namespace SwiftExpressWS.Tag
             }
             catch (System.Data.Common.DbException err)
             {
-                return MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(err);
+                return ExceptionClassifier.HumanReadMessage(err);
             }
 
 

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Web;
 using System.Web.Services;
-using MobilityScm.Utilerias;
+using MobilityScm.Verticial.Excepciones;
 using System.Data.SqlClient;
 using System.Configuration;
 
@@ -49,7 +49,7 @@ namespace SwiftExpressWS.Task
             }
             catch (System.Data.Common.DbException err)
             {
-                pResult = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(err);
+                pResult = ExceptionClassifier.HumanReadMessage(err);
                 return null;
             }
         }
@@ -91,7 +91,7 @@ namespace SwiftExpressWS.Task
             }
             catch (System.Data.Common.DbException err)
             {
-                pResult = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(err);
+                pResult = ExceptionClassifier.HumanReadMessage(err);
                 return null;
             }
         }
@@ -132,7 +132,7 @@ namespace SwiftExpressWS.Task
             }
             catch (System.Data.Common.DbException err)
             {
-                pResult = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(err);
+                pResult = ExceptionClassifier.HumanReadMessage(err);
                 return null;
             }
         }
@@ -164,7 +164,7 @@ namespace SwiftExpressWS.Task
             }
             catch (System.Data.Common.DbException err)
             {
-                pResult = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(err);
+                pResult = ExceptionClassifier.HumanReadMessage(err);
                 return null;
             }
         }
@@ -194,7 +194,7 @@ namespace SwiftExpressWS.Task
             }
             catch (System.Data.Common.DbException err)
             {
-                pResult = MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(err);
+                pResult = ExceptionClassifier.HumanReadMessage(err);
                 return null;
             }
         }
@@ -231,7 +231,7 @@ namespace SwiftExpressWS.Task
             }
             catch (System.Data.Common.DbException err)
             {
-                return MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(err);
+                return ExceptionClassifier.HumanReadMessage(err);
             }
             catch (Exception err)
             {
@@ -270,7 +270,7 @@ namespace SwiftExpressWS.Task
             }
             catch (System.Data.Common.DbException err)
             {
-                return MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(err);
+                return ExceptionClassifier.HumanReadMessage(err);
             }
             catch (Exception err)
             {
@@ -305,7 +305,7 @@ namespace SwiftExpressWS.Task
             }
             catch (System.Data.Common.DbException err)
             {
-                return MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(err);
+                return ExceptionClassifier.HumanReadMessage(err);
             }
             catch (Exception err)
             {
@@ -347,7 +347,7 @@ namespace SwiftExpressWS.Task
             }
             catch (System.Data.Common.DbException err)
             {
-                return MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(err);
+                return ExceptionClassifier.HumanReadMessage(err);
             }
             catch (Exception err)
             {
@@ -431,7 +431,7 @@ namespace SwiftExpressWS.Task
             }
             catch (System.Data.Common.DbException err)
             {
-                return MobilityScm.Verticial.Excepciones.ExceptionClassifier.HumanReadMessage(err);
+                return ExceptionClassifier.HumanReadMessage(err);
             }
             catch (Exception err)
             {
