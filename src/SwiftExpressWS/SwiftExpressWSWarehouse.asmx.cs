@@ -136,18 +136,18 @@ namespace SwiftExpressWS
         public DataSet GetWarehousePreSale(String cn, ref String pResult)
         {
 
-            DataSet dataSetNotAsign = new DataSet();
+            DataSet dataSetPreSale = new DataSet();
             try
             {
-                using SqlConnection _cnxNotAsign = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
-                SqlCommand _cmdNotAsign = new SqlCommand("SWIFT_SP_GET_PRESALE_WAREHOUSES", _cnxNotAsign);
-                _cmdNotAsign.CommandType = CommandType.StoredProcedure;
-                _cnxNotAsign.Open();
-                SqlDataAdapter dataAdapterNotAsign = new SqlDataAdapter(_cmdNotAsign);
-                _cmdNotAsign.ExecuteNonQuery();
-                dataAdapterNotAsign.Fill(dataSetNotAsign);
-                _cnxNotAsign.Close();
-                return dataSetNotAsign;
+                using SqlConnection _cnxPreSale = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
+                SqlCommand _cmdPreSale = new SqlCommand("SWIFT_SP_GET_PRESALE_WAREHOUSES", _cnxPreSale);
+                _cmdPreSale.CommandType = CommandType.StoredProcedure;
+                _cnxPreSale.Open();
+                SqlDataAdapter dataAdapterPreSale = new SqlDataAdapter(_cmdPreSale);
+                _cmdPreSale.ExecuteNonQuery();
+                dataAdapterPreSale.Fill(dataSetPreSale);
+                _cnxPreSale.Close();
+                return dataSetPreSale;
             }
             catch (DbException dbex)
             {
@@ -162,18 +162,18 @@ namespace SwiftExpressWS
         public DataSet GetWarehouseErp(String cn, ref String pResult)
         {
 
-            DataSet dataSetNotAsign = new DataSet();
+            DataSet dataSetErp = new DataSet();
             try
             {
-                using SqlConnection _cnxNotAsign = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
-                SqlCommand _cmdNotAsign = new SqlCommand("SWIFT_SP_GET_ERP_WAREHOUSE", _cnxNotAsign);
-                _cmdNotAsign.CommandType = CommandType.StoredProcedure;
-                _cnxNotAsign.Open();
-                SqlDataAdapter dataAdapterNotAsign = new SqlDataAdapter(_cmdNotAsign);
-                _cmdNotAsign.ExecuteNonQuery();
-                dataAdapterNotAsign.Fill(dataSetNotAsign);
-                _cnxNotAsign.Close();
-                return dataSetNotAsign;
+                using SqlConnection _cnxErp = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
+                SqlCommand _cmdErp = new SqlCommand("SWIFT_SP_GET_ERP_WAREHOUSE", _cnxErp);
+                _cmdErp.CommandType = CommandType.StoredProcedure;
+                _cnxErp.Open();
+                SqlDataAdapter dataAdapterErp = new SqlDataAdapter(_cmdErp);
+                _cmdErp.ExecuteNonQuery();
+                dataAdapterErp.Fill(dataSetErp);
+                _cnxErp.Close();
+                return dataSetErp;
             }
             catch (DbException dbex)
             {

@@ -55,8 +55,8 @@ namespace SwiftExpressWS.Income
                 pResult = cmd.Parameters["@pResult"].Value.ToString();
                 return pResult;
             }
-            catch (DbException odbcEx) {
-                return pResult = ExceptionClassifier.HumanReadMessage(odbcEx);
+            catch (DbException dbEx) {
+                return pResult = ExceptionClassifier.HumanReadMessage(dbEx);
             }
             catch (Exception ex)
             {
@@ -87,9 +87,9 @@ namespace SwiftExpressWS.Income
                 pResult = cmd.Parameters["@pResult"].Value.ToString();
                 return pResult;
             }
-            catch (DbException odbcEx)
+            catch (DbException dbEx)
             {
-                pError = ExceptionClassifier.HumanReadMessage(odbcEx);
+                pError = ExceptionClassifier.HumanReadMessage(dbEx);
                 return null;
             }
         }
@@ -113,9 +113,9 @@ namespace SwiftExpressWS.Income
                 con.Close();
                 return recival;
             }
-            catch (DbException odbcEx)
+            catch (DbException dbEx)
             {
-                pResult = ExceptionClassifier.HumanReadMessage(odbcEx);
+                pResult = ExceptionClassifier.HumanReadMessage(dbEx);
                 return null;
             }
         }
@@ -137,9 +137,9 @@ namespace SwiftExpressWS.Income
                 con.Close();
                 return "OK";
             }
-            catch (DbException odbcEx)
+            catch (DbException dbEx)
             {
-                return ExceptionClassifier.HumanReadMessage(odbcEx);
+                return ExceptionClassifier.HumanReadMessage(dbEx);
             }
             catch (Exception ex) {
                 return ex.Message;
@@ -164,9 +164,9 @@ namespace SwiftExpressWS.Income
                 con.Close();
                 return "OK";
             }
-            catch (DbException odbcEx)
+            catch (DbException dbEx)
             {
-                return ExceptionClassifier.HumanReadMessage(odbcEx);
+                return ExceptionClassifier.HumanReadMessage(dbEx);
             }
             catch (Exception ex)
             {
@@ -191,9 +191,9 @@ namespace SwiftExpressWS.Income
                 con.Close();
                 return "OK";
             }
-            catch (DbException odbcEx)
+            catch (DbException dbEx)
             {
-                return ExceptionClassifier.HumanReadMessage(odbcEx);
+                return ExceptionClassifier.HumanReadMessage(dbEx);
             }
             catch (Exception ex)
             {
@@ -218,9 +218,9 @@ namespace SwiftExpressWS.Income
                 con.Close();
                 return "OK";
             }
-            catch (DbException odbcEx)
+            catch (DbException dbEx)
             {
-                return ExceptionClassifier.HumanReadMessage(odbcEx);
+                return ExceptionClassifier.HumanReadMessage(dbEx);
             }
             catch (Exception ex)
             {
@@ -249,9 +249,9 @@ namespace SwiftExpressWS.Income
                 con.Close();
                 return "OK";
             }
-            catch (DbException odbcEx)
+            catch (DbException dbEx)
             {
-                return ExceptionClassifier.HumanReadMessage(odbcEx);
+                return ExceptionClassifier.HumanReadMessage(dbEx);
             }
             catch (Exception ex)
             {
@@ -279,9 +279,9 @@ namespace SwiftExpressWS.Income
                 con.Close();
                 return recival;
             }
-            catch (DbException odbcEx)
+            catch (DbException dbEx)
             {
-                pResult = ExceptionClassifier.HumanReadMessage(odbcEx);
+                pResult = ExceptionClassifier.HumanReadMessage(dbEx);
                 return null;
             }
         }
@@ -317,9 +317,9 @@ namespace SwiftExpressWS.Income
                 con.Close();
                 return "OK";
             }
-            catch (DbException odbcEx)
+            catch (DbException dbEx)
             {
-                return ExceptionClassifier.HumanReadMessage(odbcEx);
+                return ExceptionClassifier.HumanReadMessage(dbEx);
             }
             catch (Exception ex)
             {
@@ -377,9 +377,9 @@ namespace SwiftExpressWS.Income
                 con.Close();
                 return "OK";
             }
-            catch (DbException odbcEx)
+            catch (DbException dbEx)
             {
-                return ExceptionClassifier.HumanReadMessage(odbcEx);
+                return ExceptionClassifier.HumanReadMessage(dbEx);
             }
             catch (Exception ex)
             {
@@ -442,9 +442,9 @@ namespace SwiftExpressWS.Income
                 con.Close();
                 return "OK";
             }
-            catch (DbException odbcEx)
+            catch (DbException dbEx)
             {
-                return ExceptionClassifier.HumanReadMessage(odbcEx);
+                return ExceptionClassifier.HumanReadMessage(dbEx);
             }
             catch (Exception ex)
             {
@@ -498,9 +498,9 @@ namespace SwiftExpressWS.Income
                 con.Close();
                 return "OK";
             }
-            catch (DbException odbcEx)
+            catch (DbException dbEx)
             {
-                return ExceptionClassifier.HumanReadMessage(odbcEx);
+                return ExceptionClassifier.HumanReadMessage(dbEx);
             }
             catch (Exception ex)
             {
@@ -531,9 +531,9 @@ namespace SwiftExpressWS.Income
                 con.Close();
                 return recival;
             }
-            catch (DbException odbcEx)
+            catch (DbException dbEx)
             {
-                pResult = ExceptionClassifier.HumanReadMessage(odbcEx);
+                pResult = ExceptionClassifier.HumanReadMessage(dbEx);
                 return null;
             }
         }
@@ -562,9 +562,9 @@ namespace SwiftExpressWS.Income
                     con.Close();
                     return dset;
                 }
-                catch (DbException odbcEx)
+                catch (DbException dbEx)
                 {
-                    pResult = ExceptionClassifier.HumanReadMessage(odbcEx);
+                    pResult = ExceptionClassifier.HumanReadMessage(dbEx);
                     return null;
                 }
         }
@@ -583,9 +583,9 @@ namespace SwiftExpressWS.Income
                 con.Close();
                 return providers;
             }
-            catch (DbException odbcEx)
+            catch (DbException dbEx)
             {
-                pResult = ExceptionClassifier.HumanReadMessage(odbcEx);
+                pResult = ExceptionClassifier.HumanReadMessage(dbEx);
                 return null;
             }
         }
@@ -604,9 +604,9 @@ namespace SwiftExpressWS.Income
                 con.Close();
                 return operators;
             }
-            catch (DbException odbcEx)
+            catch (DbException dbEx)
             {
-                pResult = ExceptionClassifier.HumanReadMessage(odbcEx);
+                pResult = ExceptionClassifier.HumanReadMessage(dbEx);
                 return null;
             }
         }
@@ -626,9 +626,9 @@ namespace SwiftExpressWS.Income
                 con.Close();
                 return skus;
             }
-            catch (DbException odbcEx)
+            catch (DbException dbEx)
             {
-                pResult = ExceptionClassifier.HumanReadMessage(odbcEx);
+                pResult = ExceptionClassifier.HumanReadMessage(dbEx);
                 return null;
             }
 
@@ -674,9 +674,9 @@ namespace SwiftExpressWS.Income
                 con.Close();
                 return "OK";
             }
-            catch (DbException odbcEx)
+            catch (DbException dbEx)
             {
-                return ExceptionClassifier.HumanReadMessage(odbcEx);
+                return ExceptionClassifier.HumanReadMessage(dbEx);
             }
             catch (Exception ex)
             {
@@ -704,9 +704,9 @@ namespace SwiftExpressWS.Income
                 cn.Close();
                 return setValues;
             }
-            catch (DbException odbcEx)
+            catch (DbException dbEx)
             {
-                pResult = ExceptionClassifier.HumanReadMessage(odbcEx);
+                pResult = ExceptionClassifier.HumanReadMessage(dbEx);
                 return null;
             }
 
@@ -743,9 +743,9 @@ namespace SwiftExpressWS.Income
                 con.Close();
                 return "OK";
             }
-            catch (DbException odbcEx)
+            catch (DbException dbEx)
             {
-                return ExceptionClassifier.HumanReadMessage(odbcEx);
+                return ExceptionClassifier.HumanReadMessage(dbEx);
             }
             catch (Exception ex)
             {
@@ -770,9 +770,9 @@ namespace SwiftExpressWS.Income
                 con.Close();
                 return providers;
             }
-            catch (DbException odbcEx)
+            catch (DbException dbEx)
             {
-                pResult = ExceptionClassifier.HumanReadMessage(odbcEx);
+                pResult = ExceptionClassifier.HumanReadMessage(dbEx);
                 return null;
             }
         }
@@ -819,9 +819,9 @@ namespace SwiftExpressWS.Income
                 con.Close();
                 return recival;
             }
-            catch (DbException odbcEx)
+            catch (DbException dbEx)
             {
-                pResult = ExceptionClassifier.HumanReadMessage(odbcEx);
+                pResult = ExceptionClassifier.HumanReadMessage(dbEx);
                 return null;
             }
         }

@@ -20,7 +20,7 @@ namespace SwiftExpressWS.Location
         [WebMethod]
         public DataSet GetAllLocation(string cn, ref string pResult)
         {
-            DataSet dtsInvoice = new DataSet();
+            DataSet dtsLocation = new DataSet();
 
             try
             {
@@ -42,11 +42,11 @@ namespace SwiftExpressWS.Location
                 Command.ExecuteNonQuery();
 
                 // Llenar el Dataset
-                dataAdapter.Fill(dtsInvoice);
+                dataAdapter.Fill(dtsLocation);
 
                 // Cerrando Conexión
                 Conn.Close();
-                return dtsInvoice;
+                return dtsLocation;
 
             }
             catch (System.Data.Common.DbException ex)
@@ -60,7 +60,7 @@ namespace SwiftExpressWS.Location
         [WebMethod]
         public DataSet GetLocation(string cn, string codeWarehouse, ref string pResult)
         {
-            DataSet dtsInvoice = new DataSet();
+            DataSet dtsLocation = new DataSet();
 
             try
             {
@@ -86,11 +86,11 @@ namespace SwiftExpressWS.Location
                 Command.ExecuteNonQuery();
 
                 // Llenar el Dataset
-                dataAdapter.Fill(dtsInvoice);
+                dataAdapter.Fill(dtsLocation);
 
                 // Cerrando Conexión
                 Conn.Close();
-                return dtsInvoice;
+                return dtsLocation;
             }
             catch (DbException ex)
             {
@@ -276,7 +276,7 @@ namespace SwiftExpressWS.Location
         [WebMethod]
         public DataSet GetIdentity(string cn, string param, string codeWarehouse)
         {
-            DataSet dtsInvoice = new DataSet();
+            DataSet dtsLocation = new DataSet();
 
             try
             {
@@ -303,11 +303,11 @@ namespace SwiftExpressWS.Location
                 Command.ExecuteNonQuery();
 
                 // Llenar el Dataset
-                dataAdapter.Fill(dtsInvoice);
+                dataAdapter.Fill(dtsLocation);
 
                 // Cerrando Conexión
                 Conn.Close();
-                return dtsInvoice;
+                return dtsLocation;
             }
             catch (System.Data.Common.DbException ex)
             {

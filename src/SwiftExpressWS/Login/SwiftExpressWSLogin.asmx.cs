@@ -19,7 +19,7 @@ namespace SwiftExpressWS.Login
 	[System.ComponentModel.ToolboxItem(false)]
 	public class SwiftExpressWSLogin : WebService
 	{
-        private readonly SqlConnection _connectionString = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
+        private readonly SqlConnection _connection = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ToString());
 
         #region Login
 
@@ -32,7 +32,7 @@ namespace SwiftExpressWS.Login
 
                 try
                 {
-                    var cmd = new SqlCommand("SWIFT_LOGIN", _connectionString)
+                    var cmd = new SqlCommand("SWIFT_LOGIN", _connection)
                     {
                         CommandType = CommandType.StoredProcedure,
                     };
@@ -53,7 +53,7 @@ namespace SwiftExpressWS.Login
                     cmd.Parameters.Add(pPass);
                     cmd.Parameters.Add(pIpAddress);
 
-                    _connectionString.Open();
+                    _connection.Open();
                     SqlDataAdapter aLogin = new SqlDataAdapter(cmd);
 
                     aLogin.Fill(dtsLogin);
@@ -65,7 +65,7 @@ namespace SwiftExpressWS.Login
                 }
                 finally
                 {
-                    _connectionString.Close();
+                    _connection.Close();
                 }
 
                 return dtsLogin;
@@ -130,11 +130,11 @@ namespace SwiftExpressWS.Login
 
                 Cmd.Parameters.Add(pUser);
 
-                _connectionString.Open();
-                SqlDataAdapter aLogin = new SqlDataAdapter(Cmd);
+                _connection.Open();
+                SqlDataAdapter aPrivilegios = new SqlDataAdapter(Cmd);
 
-                aLogin.Fill(dtsPrivilegios);
-                _connectionString.Close();
+                aPrivilegios.Fill(dtsPrivilegios);
+                _connection.Close();
             }
             catch (System.Data.Common.DbException ex)
             {
@@ -143,7 +143,7 @@ namespace SwiftExpressWS.Login
             }
             finally
             {
-                _connectionString.Close();
+                _connection.Close();
             }
             return dtsPrivilegios;
         }
@@ -154,7 +154,7 @@ namespace SwiftExpressWS.Login
         [WebMethod]
         public string ObtenerSimboloDeMonedaPorDefecto(string cn, ref string pResult)
         {
-            DataSet dtsLogin = new DataSet();
+            DataSet dtsMoneda = new DataSet();
 
             try
             {
@@ -163,11 +163,11 @@ namespace SwiftExpressWS.Login
                 SqlCommand Cmd = new SqlCommand("SWIFT_SP_GET_DEFAULT_CURRENCY", Conn);
                 Cmd.CommandType = CommandType.StoredProcedure;
 
-                _connectionString.Open();
-                SqlDataAdapter aLogin = new SqlDataAdapter(Cmd);
+                _connection.Open();
+                SqlDataAdapter aMoneda = new SqlDataAdapter(Cmd);
 
-                aLogin.Fill(dtsLogin);
-                _connectionString.Close();
+                aMoneda.Fill(dtsMoneda);
+                _connection.Close();
 
             }
             catch (System.Data.Common.DbException ex)
@@ -177,16 +177,16 @@ namespace SwiftExpressWS.Login
             }
             finally
             {
-                _connectionString.Close();
+                _connection.Close();
             }
 
-            return dtsLogin.Tables[0].Rows[0]["SYMBOL_CURRENCY"].ToString();
+            return dtsMoneda.Tables[0].Rows[0]["SYMBOL_CURRENCY"].ToString();
         }
 
         [WebMethod]
         public string ObtenerConfiguracionDeDecimales(string cn, ref string pResult)
         {
-            DataSet dtsLogin = new DataSet();
+            DataSet dtsDecimales = new DataSet();
 
             try
             {
@@ -206,11 +206,11 @@ namespace SwiftExpressWS.Login
                 Cmd.Parameters.Add(pGroupId);
                 Cmd.Parameters.Add(pParameterId);
 
-                _connectionString.Open();
-                SqlDataAdapter aLogin = new SqlDataAdapter(Cmd);
+                _connection.Open();
+                SqlDataAdapter aDecimales = new SqlDataAdapter(Cmd);
 
-                aLogin.Fill(dtsLogin);
-                _connectionString.Close();
+                aDecimales.Fill(dtsDecimales);
+                _connection.Close();
             }
             catch (System.Data.Common.DbException ex)
             {
@@ -219,10 +219,10 @@ namespace SwiftExpressWS.Login
             }
             finally
             {
-                _connectionString.Close();
+                _connection.Close();
             }
 
-            return dtsLogin.Tables[0].Rows[0]["Value"].ToString();
+            return dtsDecimales.Tables[0].Rows[0]["Value"].ToString();
         }
         #endregion
 
