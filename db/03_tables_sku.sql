@@ -1,4 +1,4 @@
--- SKU and commercial tables (jobs 11-17): SKUs, families, weight units, pack units, sellers by SKU, portfolios, price lists, payment methods, tags.
+-- SKU and commercial tables: SKUs, families, weight units, pack units, sellers by SKU, portfolios, price lists, payment methods, tags.
 SET FOREIGN_KEY_CHECKS=0;
 
 -- Families and weight units: no web method writes them; InsertSku/UpdateSku pick from them (seeded below).

@@ -1,4 +1,4 @@
--- Inventory and cycle-count tables (job 24 Inventory reports, job 25 Cycle counts).
+-- Inventory and cycle-count tables (inventory reports, cycle counts).
 SET FOREIGN_KEY_CHECKS=0;
 
 DROP TABLE IF EXISTS SWIFT_INVENTORY;

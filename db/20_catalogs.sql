@@ -1,4 +1,4 @@
--- Views and procedures of the catalog jobs: vehicles, drivers, providers, classifications, customers (+ visit days, route map), warehouses, locations.
+-- Views and procedures of the catalogs: vehicles, drivers, providers, classifications, customers (+ visit days, route map), warehouses, locations.
 -- Classification groups used here: 'INCOME' (reception classifications), 'PICKING' (picking classifications),
 -- 'WAREHOUSE' (warehouse types; a warehouse whose type is named 'PREVENTA' is a presale warehouse).
 

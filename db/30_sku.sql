@@ -1,4 +1,4 @@
--- Views and procedures of jobs 11-17: SKUs, SKU sale pack units, sellers by SKU, portfolios, price lists, customer payment methods, tags.
+-- Views and procedures: SKUs, SKU sale pack units, sellers by SKU, portfolios, price lists, customer payment methods, tags.
 
 -- ===================== 11 SKUs =====================
 

@@ -1,4 +1,4 @@
--- Views and procedures of jobs 23 Manifests, 26 Tasks, 28 Orders, 29 Invoices and 30 ERP send status.
+-- Views and procedures of manifests, tasks, orders, invoices and ERP send status.
 
 -- ============================== Manifests ==============================
 

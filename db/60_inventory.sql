@@ -1,4 +1,4 @@
--- Views and procedures of job 24 (inventory reports, SwiftExpressWSInventory) and job 25 (cycle counts, SwiftExpresWSCount).
+-- Views and procedures of the inventory reports (SwiftExpressWSInventory) and cycle counts (SwiftExpresWSCount).
 
 -- ============================== Inventory reports ==============================
 -- Rows of SWIFT_INVENTORY (SKU, warehouse, location, batch, ON_HAND) and SWIFT_INVENTORY_MOVEMENTS, with the

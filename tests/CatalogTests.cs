@@ -6,8 +6,8 @@ using Xunit;
 
 namespace SwiftExpress.Tests
 {
-    /// <summary>Jobs 4 to 10 (drivers, providers, classifications, customers, visit days and route map, warehouses,
-    /// locations), through SOAP.</summary>
+    /// <summary>Drivers, providers, classifications, customers, visit days and route map, warehouses and locations,
+    /// through SOAP.</summary>
     public class CatalogTests
     {
         const string Driver = "SwiftExpressWSDriver", Provider = "SwiftExpressWSProvider", Income = "SwiftExpressWSIncome",

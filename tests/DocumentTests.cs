@@ -6,7 +6,7 @@ using Xunit;
 
 namespace SwiftExpress.Tests
 {
-    /// <summary>Jobs 18-22 (receptions, pickings, their ERP documents, unlock and transfer, freight), through SOAP.</summary>
+    /// <summary>Receptions, pickings, their ERP documents, unlock and transfer, freight, through SOAP.</summary>
     public class DocumentTests
     {
         const string Income = "SwiftExpressWSIncome", Picking = "SwiftExpressWSPicking", Freight = "SwiftExpressWSFreight";

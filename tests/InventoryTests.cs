@@ -6,7 +6,7 @@ using Xunit;
 
 namespace SwiftExpress.Tests
 {
-    // Job 24 (inventory reports, SwiftExpressWSInventory) and job 25 (cycle counts, SwiftExpresWSCount).
+    // Inventory reports (SwiftExpressWSInventory) and cycle counts (SwiftExpresWSCount).
     public class InventoryTests
     {
         const string Inv = "SwiftExpressWSInventory", Cnt = "SwiftExpresWSCount";
@@ -20,7 +20,7 @@ namespace SwiftExpress.Tests
 
         static decimal Num(Dictionary<string, string> row, string column) => decimal.Parse(row[column], CultureInfo.InvariantCulture);
 
-        // A warehouse with a picking location and one that does not allow picking (catalog job's web methods).
+        // A warehouse with a picking location and one that does not allow picking (the catalogs' web methods).
         static (string Wh, string Pick, string NoPick) Warehouse()
         {
             string wh = Soap.Unique("W"), pick = Soap.Unique("L"), noPick = Soap.Unique("L");

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace SwiftExpress.Tests
 {
-    /// <summary>The catalog rows that the jobs' tests start from, written through the services as a caller would.</summary>
+    /// <summary>The catalog rows that the tests start from, written through the services as a caller would.</summary>
     public static class Make
     {
         /// <summary>A user whose password is "pw-" + its login; with a seller code, that seller (route "R" + code).</summary>

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace SwiftExpress.Tests
 {
-    /// <summary>Jobs 23 (manifests), 26 (tasks), 28 (orders), 29 (invoices) and 30 (ERP send status), through SOAP.</summary>
+    /// <summary>Manifests, tasks, orders, invoices and ERP send status, through SOAP.</summary>
     public class OperationTests
     {
         const string Manifest = "SwiftExpressWSManifest", Task = "SwiftExpressWSTask";

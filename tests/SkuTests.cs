@@ -6,8 +6,8 @@ using Xunit;
 
 namespace SwiftExpress.Tests
 {
-    /// <summary>Jobs 11 to 17 (SKUs, SKU sale pack units, sellers by SKU, portfolios, price lists, customer payment
-    /// methods, tags), through SOAP.</summary>
+    /// <summary>SKUs, SKU sale pack units, sellers by SKU, portfolios, price lists, customer payment methods and tags,
+    /// through SOAP.</summary>
     public class SkuTests
     {
         const string Sku = "SwiftExpressWssku", Income = "SwiftExpressWSIncome", Seller = "SwiftExpressWSSeller",
@@ -224,7 +224,7 @@ namespace SwiftExpress.Tests
             var tag = List(Tag, "GetTag").Single(r => r["TAG_COLOR"] == t1);
             Assert.Equal(("Vence pronto", "5", "Cliente"), (tag["TAG_VALUE_TEXT"], tag["TAG_PRIORITY"], tag["TYPE_DESCRIPTION"]));
 
-            // Batches come from the inventory, which no web method of these jobs writes.
+            // Batches come from the inventory, which no web method of these services writes.
             Db.Exec("INSERT INTO SWIFT_INVENTORY (SKU, CODE_WAREHOUSE, LOCATION, BATCH_ID, ON_HAND, STATUS) VALUES (@s, 'W', 'L', @b, 4, 'ACTIVE')",
                 ("@s", k), ("@b", batch));
             Assert.Equal(k, Assert.Single(Soap.Call(Tag, "GetSkuByBatch", ("cn", Soap.Cn), ("batchId", batch), ("pResult", "")).Rows)["SKU"]);

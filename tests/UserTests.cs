@@ -4,7 +4,7 @@ using Xunit;
 
 namespace SwiftExpress.Tests
 {
-    /// <summary>Jobs 1 (sign-in and session), 2 (user administration) and 27 (query lists), through SOAP.</summary>
+    /// <summary>Sign-in and session, user administration and query lists, through SOAP.</summary>
     public class UserTests
     {
         const string Login = "SwiftExpressWSLogin", Users = "SwiftExpressWSUsers", Query = "SwiftExpressWSQueryList";

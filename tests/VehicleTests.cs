@@ -3,7 +3,7 @@ using Xunit;
 
 namespace SwiftExpress.Tests
 {
-    /// <summary>Job 3 (vehicles), through SOAP.</summary>
+    /// <summary>Vehicles, through SOAP.</summary>
     public class VehicleTests
     {
         const string Vehicle = "SwiftExpressWSVehicle";
