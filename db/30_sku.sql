@@ -1,6 +1,6 @@
 -- Views and procedures: SKUs, SKU sale pack units, sellers by SKU, portfolios, price lists, customer payment methods, tags.
 
--- ===================== 11 SKUs =====================
+-- ===================== SKUs =====================
 
 CREATE OR REPLACE VIEW SWIFT_VIEW_SKU AS
 SELECT s.CODE_SKU, s.DESCRIPTION_SKU, s.CLASSIFICATION_SKU, s.BARCODE_SKU, s.CODE_PROVIDER, p.NAME_PROVIDER,
@@ -135,7 +135,7 @@ BEGIN
   WHERE FIND_IN_SET(s.CODE_SKU, vList) > 0;
 END //
 
--- ===================== 12 SKU sale pack units =====================
+-- ===================== SKU sale pack units =====================
 
 -- Every pack unit, with the SKUs sold in it (CODE_SKU NULL when none is).
 DROP PROCEDURE IF EXISTS SWIFT_SP_GET_SKU_SALE_PACK_UNIT //
@@ -163,7 +163,7 @@ END //
 
 DELIMITER ;
 
--- ===================== 13 Sellers by SKU =====================
+-- ===================== Sellers by SKU =====================
 
 CREATE OR REPLACE VIEW SWIFT_VIEW_ALL_SELLERS AS
 SELECT u.RELATED_SELLER AS SELLER_CODE, u.NAME_USER AS SELLER_NAME, u.SELLER_ROUTE, u.LOGIN
@@ -211,7 +211,7 @@ END //
 
 DELIMITER ;
 
--- ===================== 14 Portfolios =====================
+-- ===================== Portfolios =====================
 
 CREATE OR REPLACE VIEW SWIFT_VIEW_PORTFOLIO AS
 SELECT p.CODE_PORTFOLIO, p.NAME_PORTFOLIO, p.COMMENT, p.LAST_UPDATE, p.LAST_UPDATE_BY FROM SWIFT_PORTFOLIO p;
@@ -337,7 +337,7 @@ END //
 
 DELIMITER ;
 
--- ===================== 15 Price lists =====================
+-- ===================== Price lists =====================
 
 CREATE OR REPLACE VIEW SWIFT_VIEW_PRICE_LIST AS
 SELECT l.CODE_PRICE_LIST, l.NAME_PRICE_LIST, l.COMMENT, l.LAST_UPDATE, l.LAST_UPDATE_BY FROM SWIFT_PRICE_LIST l;
@@ -459,7 +459,7 @@ BEGIN
   WHERE ls.CODE_PRICE_LIST = CODE_PRICE_LIST;
 END //
 
--- ===================== 16 Customer payment methods =====================
+-- ===================== Customer payment methods =====================
 
 DROP PROCEDURE IF EXISTS SWIFT_SP_INSERT_CUSTOMER_BY_PAYMENT_METHOD //
 CREATE PROCEDURE SWIFT_SP_INSERT_CUSTOMER_BY_PAYMENT_METHOD(IN CODE_PAYMENT VARCHAR(250), IN CODE_CUSTOMER VARCHAR(50),
@@ -511,7 +511,7 @@ END //
 
 DELIMITER ;
 
--- ===================== 17 Tags =====================
+-- ===================== Tags =====================
 
 CREATE OR REPLACE VIEW SWIFT_VIEW_BATCH_WITH_TAGS AS
 SELECT b.BATCH_ID, b.SKU, s.DESCRIPTION_SKU, b.TAG_COLOR, t.TAG_VALUE_TEXT, t.TAG_PRIORITY, t.TAG_COMMENTS, t.`TYPE`
