@@ -134,7 +134,6 @@ namespace SwiftExpressWS.Login
                 SqlDataAdapter aPrivilegios = new SqlDataAdapter(Cmd);
 
                 aPrivilegios.Fill(dtsPrivilegios);
-                _connection.Close();
             }
             catch (System.Data.Common.DbException ex)
             {
@@ -167,7 +166,6 @@ namespace SwiftExpressWS.Login
                 SqlDataAdapter aMoneda = new SqlDataAdapter(Cmd);
 
                 aMoneda.Fill(dtsMoneda);
-                _connection.Close();
 
             }
             catch (System.Data.Common.DbException ex)
@@ -210,7 +208,6 @@ namespace SwiftExpressWS.Login
                 SqlDataAdapter aDecimales = new SqlDataAdapter(Cmd);
 
                 aDecimales.Fill(dtsDecimales);
-                _connection.Close();
             }
             catch (System.Data.Common.DbException ex)
             {
